@@ -1,0 +1,25 @@
+namespace Talbevia.Extensions
+{
+    using System.Drawing;
+    using System.IO;
+    using System.Windows.Media;
+    using System.Windows.Media.Imaging;
+
+    public static class IconExtensions
+    {
+        /// <summary>
+        /// The icon is serialised to memory and decoded back as a WPF image; only the first frame
+        /// is used.
+        /// </summary>
+        public static ImageSource ToImageSource(this Icon icon)
+        {
+            using (var stream = new MemoryStream())
+            {
+                icon.Save(stream);
+                // Without OnLoad cache this frame may decode lazily from a stream that the using
+                // block has already disposed.
+                return BitmapFrame.Create(stream);
+            }
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using System.Threading.Tasks;
+using DotNetty.Transport.Channels;
+
+namespace Talbevia.Communication.Handlers
+{
+    /// <summary>
+    /// Called once per connection after its password is accepted.
+    /// </summary>
+    public interface IAuthorizationCallback
+    {
+        Task OnAuthorized(IChannelHandlerContext context);
+    }
+}

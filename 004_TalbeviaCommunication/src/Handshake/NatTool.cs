@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.InteropServices;
+using System.Threading.Tasks;
+using Talbevia.Networking;
+
+namespace Talbevia.Communication.Handshake
+{
+    /// <summary>
+    /// Detects the public address and whether the NAT keeps local ports, by asking a server how it
+    /// sees us.
+    /// </summary>
+    public static class NatTool
+    {
+        public static async Task<NatDescription> GetNatInfoAsync(IPEndPoint serverEndPoint)
+        {
+            if (serverEndPoint == null)
+            {
+                throw new ArgumentNullException(nameof(serverEndPoint));
+            }
+
+            var endPoints = new List<Tuple<IPEndPoint, IPEndPoint>>();
+            var headerSize = Marshal.SizeOf<MessageHeader>();
+            // The reply is one header followed by one encoded endpoint; the buffer is exactly that
+            // size.
+            var requestTotalSize = headerSize + BinaryEncoding.GetSize(new IPEndPoint(IPAddress.Any, 0));
+            var buffer = new byte[requestTotalSize];
+
+            // Three separate connections, each on a fresh local port, give three samples.
+            for (var i = 0; i < 3; i++)
+            {
+                using (var client = new System.Net.Sockets.TcpClient())
+                {
+                    var socket = client.Client;
+
+                    await socket.ConnectAsync(serverEndPoint);
+
+                    var receivedSize = 0;
+
+                    while (receivedSize != buffer.Length)
+                    {
+                        var segment = new ArraySegment<byte>(buffer, receivedSize, buffer.Length - receivedSize);
+                        var offset = receivedSize;
+
+                        var size = await socket.ReceiveAsync(segment, SocketFlags.None);
+
+                        // Receives until the buffer is full, since TCP may split the reply.
+                        receivedSize = offset + size;
+                    }
+
+                    var publicEndPoint = (IPEndPoint) BinaryEncoding.Decode(new ArraySegment<byte>(buffer, headerSize, buffer.Length - headerSize).ToArray());
+
+                    endPoints.Add(Tuple.Create((IPEndPoint) socket.LocalEndPoint, publicEndPoint));
+                }
+            }
+
+            var portMapping = NatPortMapping.Unknown;
+
+            // Check for port preservation
+            if (endPoints.All(p => p.Item1.Port == p.Item2.Port))
+            {
+                portMapping = NatPortMapping.PortPreservation;
+            }
+
+            return new NatDescription(endPoints[0].Item2.Address, portMapping);
+        }
+    }
+}

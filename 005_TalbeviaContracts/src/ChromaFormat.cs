@@ -1,0 +1,22 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace Talbevia.Contracts
+{
+    /// <summary>
+    /// Display names feed UI lists; the native values are assigned separately in CHROMA_FORMAT.
+    /// </summary>
+    public enum ChromaFormat
+    {
+        [Display(Name = "RGB")]
+        ChromaRgba,
+
+        [Display(Name = "420")]
+        Chroma420,
+
+        [Display(Name = "422")]
+        Chroma422,
+
+        [Display(Name = "444")]
+        Chroma444
+    }
+}

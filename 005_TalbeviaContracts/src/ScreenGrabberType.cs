@@ -1,0 +1,13 @@
+namespace Talbevia.Contracts
+{
+    /// <summary>
+    /// Values are fixed explicitly; the native enum also contains NVFBC, which has no managed
+    /// option here.
+    /// </summary>
+    public enum ScreenGrabberType
+    {
+        Auto = 0,
+        DesktopDuplication = 1,
+        GDI = 2
+    }
+}

@@ -1,0 +1,14 @@
+namespace Talbevia.Infrastructure
+{
+	/// <summary>
+	/// Host lifecycle states reported through IHostController.HostState and HostStateChanged.
+	/// </summary>
+	public enum HostState
+	{
+		Started,
+		Stopped,
+		Awaited,
+		Broken,
+		Failed
+	}
+}

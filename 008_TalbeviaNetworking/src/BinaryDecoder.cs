@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+using DotNetty.Codecs;
+using DotNetty.Transport.Channels;
+
+namespace Talbevia.Networking
+{
+    public class BinaryDecoder : ByteToMessageDecoder
+    {
+        public BinaryDecoder()
+        {
+            SetCumulator(ByteToMessageDecoder.CompositionCumulation);
+        }
+
+        protected override void Decode(IChannelHandlerContext context, DotNetty.Buffers.IByteBuffer input, List<object> output)
+        {
+            int index = input.ReaderIndex;
+            try
+            {
+                output.Add(BinaryEncoding.Decode(input));
+            }
+            catch
+            {
+                if(input.ReadableBytes == 0)
+                {
+                    input.SetReaderIndex(index);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,76 @@
+namespace Talbevia.Core.Interop 
+{
+    using ComTypes = System.Runtime.InteropServices.ComTypes;
+
+    /// <summary>
+    /// Enum values are shared with native code; changing any number changes what the engine
+    /// receives.
+    /// </summary>
+    [System.Runtime.InteropServices.TypeIdentifierAttribute("AE9B3C77-7D35-4ABD-8DAB-68179D86378D", "Talbevia.Core.Interop.ENCODER_TYPE")]
+    public enum ENCODER_TYPE
+    {
+        ET_D2 = 0,
+        ET_H264 = 1,
+        ET_HEVC = 2,
+        ET_D2_ADAPTIVE = 3,
+        ET_AV1 = 4,
+        ET_VP8 = 5,
+        ET_VP9 = 6,
+        /// <summary>
+        /// ET_AUTO is last at 7, so values 0 to 6 name explicit encoders.
+        /// </summary>
+        ET_AUTO = 7,
+    }
+    
+    [System.Runtime.InteropServices.TypeIdentifierAttribute("AE9B3C77-7D35-4ABD-8DAB-68179D86378D", "Talbevia.Core.Interop.ERROR_TYPE")]
+    public enum ERROR_TYPE
+    {
+        /// <summary>
+        /// Severity rises with the value, from 0 for a warning to 2 for critical.
+        /// </summary>
+        ET_WARNING = 0,
+        ET_RECOVERABLE = 1,
+        ET_CRITICAL = 2,
+    }
+    
+    [System.Runtime.InteropServices.TypeIdentifierAttribute("AE9B3C77-7D35-4ABD-8DAB-68179D86378D", "Talbevia.Core.Interop.CHROMA_FORMAT")]
+    public enum CHROMA_FORMAT
+    {
+        /// <summary>
+        /// Zero selects RGBA rather than a subsampled chroma format.
+        /// </summary>
+        CF_RGBA = 0,
+        CF_420 = 1,
+        CF_422 = 2,
+        CF_444 = 3
+    }
+
+    [System.Runtime.InteropServices.TypeIdentifierAttribute("AE9B3C77-7D35-4ABD-8DAB-68179D86378D", "Talbevia.Core.Interop.AUDIO_GRABBER_TYPE")]
+    public enum AUDIO_GRABBER_TYPE
+    {
+        /// <summary>
+        /// AGT_NONE is zero, so a default-initialised field means no audio capture.
+        /// </summary>
+        AGT_NONE = 0,
+        AGT_WASAPI = 1,
+    }
+
+    [System.Runtime.InteropServices.TypeIdentifierAttribute("AE9B3C77-7D35-4ABD-8DAB-68179D86378D", "Talbevia.Core.Interop.VIDEO_GRABBER_TYPE")]
+    public enum VIDEO_GRABBER_TYPE
+    {
+        /// <summary>
+        /// VGT_AUTO is zero, so an unset grabber field lets the engine choose.
+        /// </summary>
+        VGT_AUTO = 0,
+        VGT_NVFBC = 1,
+        VGT_D3D = 2,
+        VGT_GDI = 3
+    }
+
+    [System.Runtime.InteropServices.TypeIdentifierAttribute("AE9B3C77-7D35-4ABD-8DAB-68179D86378D", "Talbevia.Core.Interop.PIPELINE_TYPE")]
+    public enum PIPELINE_TYPE
+    {
+        PT_NATIVE = 0,
+        PT_WEBRTC = 1
+    }
+}

@@ -1,0 +1,11 @@
+namespace Talbevia.Common
+{
+    /// <summary>
+    /// Privilege level a process runs with.
+    /// </summary>
+    public enum ProcessPrivileges
+    {
+        Default,
+        System
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+namespace Talbevia.Core.Interop
+{
+    /// <summary>
+    /// Extends IDevice. The inherited members come first in the vtable.
+    /// </summary>
+    [Guid("254B3B2F-85F6-47A7-96BE-1A6C95CC3062")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [ComImport]
+    [TypeIdentifier]
+    public interface IDisplayDevice : IDevice
+    {
+        /// <summary>
+        /// The property order must follow the native interface layout.
+        /// </summary>
+        [DispId(1610743810)]
+        bool IsPrimary
+        {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            get;
+        }
+
+        [DispId(1610743812)]
+        uint OrdinalNumber
+        {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            get;
+        }
+    }
+}
