@@ -1,7 +1,7 @@
 using Talbevia.Infrastructure.Settings;
 using Talbevia.Models;
-using Cinegy;
-using Cinegy.Presentation;
+using Calnolin;
+using Calnolin.Presentation;
 using System.ComponentModel.Composition;
 using System.Windows;
 
@@ -31,7 +31,7 @@ namespace Talbevia
     [PartCreationPolicy(CreationPolicy.NonShared)]
     public class AudioSettingsViewModel : SettingsObserverViewModel
     {
-        public static readonly Cinegy.IProperty ClientSideSettingsProperty = Cinegy.Property.Register<ClientSideSettings>(new Cinegy.Property<ClientSideSettings>
+        public static readonly Calnolin.IProperty ClientSideSettingsProperty = Calnolin.Property.Register<ClientSideSettings>(new Calnolin.Property<ClientSideSettings>
         {
             Name = "ClientSideSettings",
             OwnerType = typeof(AudioSettingsViewModel)

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Talbevia.Extensions;
-using Cinegy.Extensions;
+using Calnolin.Extensions;
 
 namespace Talbevia
 {

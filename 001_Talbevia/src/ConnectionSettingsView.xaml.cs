@@ -1,5 +1,5 @@
 using Talbevia.Infrastructure.Settings;
-using Cinegy.Presentation;
+using Calnolin.Presentation;
 using System.ComponentModel.Composition;
 using System.Windows;
 

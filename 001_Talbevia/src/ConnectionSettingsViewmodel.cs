@@ -1,11 +1,11 @@
 using System.ComponentModel.Composition;
 using Talbevia.Infrastructure.Settings;
 using Talbevia.Models;
-using Cinegy.Application;
-using Cinegy.Collections;
-using Cinegy.Parameters;
-using Cinegy.Validation;
-using Property = Cinegy.Property;
+using Calnolin.Application;
+using Calnolin.Collections;
+using Calnolin.Parameters;
+using Calnolin.Validation;
+using Property = Calnolin.Property;
 
 namespace Talbevia
 {

@@ -1,11 +1,11 @@
 using System;
 using System.Windows;
 using Talbevia.Contracts.DashboardStats;
-using Cinegy.Composition;
-using Cinegy.Presentation;
-using Cinegy.Presentation.Controls;
-using Cinegy.Presentation.Converters;
-using Cinegy.Presentation.Resources;
+using Calnolin.Composition;
+using Calnolin.Presentation;
+using Calnolin.Presentation.Controls;
+using Calnolin.Presentation.Converters;
+using Calnolin.Presentation.Resources;
 
 namespace Talbevia
 {

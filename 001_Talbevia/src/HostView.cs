@@ -5,11 +5,11 @@ using Talbevia.Infrastructure;
 using Talbevia.Infrastructure.Settings;
 using Talbevia.Models;
 using Talbevia.Networking.WebRtc;
-using Cinegy.Application;
-using Cinegy.Extensions;
-using Cinegy.Presentation;
-using Cinegy.Presentation.Converters;
-using Cinegy.Windows.Input;
+using Calnolin.Application;
+using Calnolin.Extensions;
+using Calnolin.Presentation;
+using Calnolin.Presentation.Converters;
+using Calnolin.Windows.Input;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using System;
 using System.ComponentModel;
@@ -61,14 +61,14 @@ namespace Talbevia
         }
 
         #region Publc methods
-        public static readonly Cinegy.IProperty CopyToClipboardCommandProperty = Cinegy.Property.Register<DelegateUICommand<string>>(new Cinegy.Property<DelegateUICommand<string>>
+        public static readonly Calnolin.IProperty CopyToClipboardCommandProperty = Calnolin.Property.Register<DelegateUICommand<string>>(new Calnolin.Property<DelegateUICommand<string>>
         {
             Name = "CopyToClipboardCommand",
             OwnerType = typeof(HostViewModel),
             DefaultValueAction = () => null
         });
 
-        public static readonly Cinegy.IProperty HostEnabledProperty = Cinegy.Property.Register<bool>(new Cinegy.Property<bool>
+        public static readonly Calnolin.IProperty HostEnabledProperty = Calnolin.Property.Register<bool>(new Calnolin.Property<bool>
         {
             Name = "HostEnabled",
             OwnerType = typeof(HostViewModel),
@@ -77,21 +77,21 @@ namespace Talbevia
             PropertyChangedAction = args => HostEnabledChanged((HostViewModel)args.Owner, args.NewValue)
         });
 
-        public static readonly Cinegy.IProperty BusyStateProperty = Cinegy.Property.Register<BusyState>(new Cinegy.Property<BusyState>
+        public static readonly Calnolin.IProperty BusyStateProperty = Calnolin.Property.Register<BusyState>(new Calnolin.Property<BusyState>
         {
             Name = "BusyState",
             OwnerType = typeof(HostViewModel),
             DefaultValueAction = () => null
         });
 
-        public static readonly Cinegy.IProperty HostingProviderProperty = Cinegy.Property.Register<HostingProvider>(new Cinegy.Property<HostingProvider>
+        public static readonly Calnolin.IProperty HostingProviderProperty = Calnolin.Property.Register<HostingProvider>(new Calnolin.Property<HostingProvider>
         {
             Name = "HostingProvider",
             OwnerType = typeof(HostViewModel),
             DefaultValueAction = () => null
         });
 
-        public static readonly Cinegy.IProperty HostNameProperty = Cinegy.Property.Register<string>(new Cinegy.Property<string>
+        public static readonly Calnolin.IProperty HostNameProperty = Calnolin.Property.Register<string>(new Calnolin.Property<string>
         {
             Name = "HostName",
             OwnerType = typeof(HostViewModel)

@@ -3,9 +3,9 @@ using Talbevia.Contracts;
 using Talbevia.Infrastructure.Settings;
 using Talbevia.Models;
 using Talbevia.Networking;
-using Cinegy;
-using Cinegy.Extensions;
-using Cinegy.Presentation;
+using Calnolin;
+using Calnolin.Extensions;
+using Calnolin.Presentation;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
@@ -39,35 +39,35 @@ namespace Talbevia
     [PartCreationPolicy(CreationPolicy.NonShared)]
     public class ScreencastSettingsViewModel : SettingsObserverViewModel
     {
-        public static readonly Cinegy.IProperty AudioEncoderTypesProperty = Cinegy.Property.Register<ManagedList<AudioEncoderType>>(new Cinegy.Property<ManagedList<AudioEncoderType>>
+        public static readonly Calnolin.IProperty AudioEncoderTypesProperty = Calnolin.Property.Register<ManagedList<AudioEncoderType>>(new Calnolin.Property<ManagedList<AudioEncoderType>>
         {
             Name = "AudioEncoderTypes",
             OwnerType = typeof(ScreencastSettingsViewModel),
             DefaultValueAction = () => null
         });
 
-        public static readonly Cinegy.IProperty DisplayDevicesProperty = Cinegy.Property.Register<ManagedList<Device>>(new Cinegy.Property<ManagedList<Device>>
+        public static readonly Calnolin.IProperty DisplayDevicesProperty = Calnolin.Property.Register<ManagedList<Device>>(new Calnolin.Property<ManagedList<Device>>
         {
             Name = "DisplayDevices",
             OwnerType = typeof(ScreencastSettingsViewModel),
             DefaultValueAction = () => null
         });
 
-        public static readonly Cinegy.IProperty MulticastAddressesProperty = Cinegy.Property.Register<ManagedList<string>>(new Cinegy.Property<ManagedList<string>>
+        public static readonly Calnolin.IProperty MulticastAddressesProperty = Calnolin.Property.Register<ManagedList<string>>(new Calnolin.Property<ManagedList<string>>
         {
             Name = "MulticastAddresses",
             OwnerType = typeof(ScreencastSettingsViewModel),
             DefaultValueAction = () => null
         });
 
-        public static readonly Cinegy.IProperty SettingsProperty = Cinegy.Property.Register<HostSideSettings>(new Cinegy.Property<HostSideSettings>
+        public static readonly Calnolin.IProperty SettingsProperty = Calnolin.Property.Register<HostSideSettings>(new Calnolin.Property<HostSideSettings>
         {
             Name = "Settings",
             OwnerType = typeof(ScreencastSettingsViewModel),
             DefaultValueAction = () => null
         });
 
-        public static readonly Cinegy.IProperty VideoEncoderTypesProperty = Cinegy.Property.Register<ManagedList<VideoEncoderType>>(new Cinegy.Property<ManagedList<VideoEncoderType>>
+        public static readonly Calnolin.IProperty VideoEncoderTypesProperty = Calnolin.Property.Register<ManagedList<VideoEncoderType>>(new Calnolin.Property<ManagedList<VideoEncoderType>>
         {
             Name = "VideoEncoderTypes",
             OwnerType = typeof(ScreencastSettingsViewModel),

@@ -1,8 +1,8 @@
 using System.Linq;
 using System.Reflection;
 using Talbevia.Common.Extensions;
-using Cinegy;
-using Cinegy.Common;
+using Calnolin;
+using Calnolin.Common;
 
 namespace Talbevia
 {

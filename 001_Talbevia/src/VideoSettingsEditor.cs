@@ -1,9 +1,9 @@
 using System.Windows;
 using Talbevia.Contracts;
 using Talbevia.Infrastructure.Settings;
-using Cinegy.Presentation;
-using Cinegy.Presentation.Controls;
-using Cinegy.Presentation.Resources;
+using Calnolin.Presentation;
+using Calnolin.Presentation.Controls;
+using Calnolin.Presentation.Resources;
 
 namespace Talbevia
 {

@@ -1,9 +1,9 @@
 using System.Windows;
 using System.Windows.Interactivity;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
-using Cinegy.Presentation;
-using Cinegy.Presentation.Common;
-using Cinegy.Presentation.Prism.TriggerActions.Extensions;
+using Calnolin.Presentation;
+using Calnolin.Presentation.Common;
+using Calnolin.Presentation.Prism.TriggerActions.Extensions;
 using Microsoft.Practices.Prism.Interactivity;
 
 namespace Talbevia

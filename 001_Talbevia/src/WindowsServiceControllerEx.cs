@@ -7,12 +7,12 @@ using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Input;
 using Talbevia;
-using Cinegy.Extensions;
-using Cinegy.Presentation;
-using Cinegy.Presentation.Controls;
-using Cinegy.Presentation.Resources;
-using Cinegy.ServiceProcess;
-using Cinegy.Windows.Input;
+using Calnolin.Extensions;
+using Calnolin.Presentation;
+using Calnolin.Presentation.Controls;
+using Calnolin.Presentation.Resources;
+using Calnolin.ServiceProcess;
+using Calnolin.Windows.Input;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 
 // ReSharper disable once CheckNamespace
@@ -276,7 +276,7 @@ namespace Talbevia
                         win32Exception.NativeErrorCode == ServiceFailedInTimelyFashionCode)
                     {
                         content.Add(new Run(" "));
-                        content.Add(new Cinegy.Presentation.Controls.Hyperlink("See log") {Command = OpenServiceLogCommand});
+                        content.Add(new Calnolin.Presentation.Controls.Hyperlink("See log") {Command = OpenServiceLogCommand});
                         content.Add(new Run(" for more information."));
                     }
 
@@ -323,7 +323,7 @@ namespace Talbevia
                         win32Exception.NativeErrorCode == ServiceFailedInTimelyFashionCode)
                     {
                         content.Add(new Run(" "));
-                        content.Add(new Cinegy.Presentation.Controls.Hyperlink("See log") {Command = OpenServiceLogCommand});
+                        content.Add(new Calnolin.Presentation.Controls.Hyperlink("See log") {Command = OpenServiceLogCommand});
                         content.Add(new Run(" for more information."));
                     }
 

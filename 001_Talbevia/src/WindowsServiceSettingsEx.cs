@@ -1,4 +1,4 @@
-using Cinegy.ServiceProcess;
+using Calnolin.ServiceProcess;
 
 namespace Talbevia
 {
@@ -11,8 +11,8 @@ namespace Talbevia
         /// <summary>
         /// Defaults to false, so a service is installed without failure actions unless this is set.
         /// </summary>
-        public static readonly Cinegy.IProperty AutoRestartProperty =
-            Cinegy.Property.Register(new Cinegy.Property<bool>
+        public static readonly Calnolin.IProperty AutoRestartProperty =
+            Calnolin.Property.Register(new Calnolin.Property<bool>
             {
                 Name = nameof(AutoRestart),
                 OwnerType = typeof(WindowsServiceSettingsEx),

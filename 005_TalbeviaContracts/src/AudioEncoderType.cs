@@ -14,6 +14,9 @@ namespace Talbevia.Contracts
         AAC,
 
         [Display(Name = "MPEG2")]
-        MPEG2
+        MPEG2,
+
+        [Display(Name = "Desktop Audio Direct")]
+        DesktopAudioDirect
     }
 }

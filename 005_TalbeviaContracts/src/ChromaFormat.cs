@@ -17,6 +17,9 @@ namespace Talbevia.Contracts
         Chroma422,
 
         [Display(Name = "444")]
-        Chroma444
+        Chroma444,
+
+        [Display(Name = "YUV 4:2:2 8-bit")]
+        YUV422p8Bit
     }
 }

@@ -9,6 +9,7 @@ namespace Talbevia.Contracts
     public enum ErrorType
     {
         Warning,
-        Critical
+        Critical,
+        Unknown
     }
 }

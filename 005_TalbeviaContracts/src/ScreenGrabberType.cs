@@ -8,6 +8,7 @@ namespace Talbevia.Contracts
     {
         Auto = 0,
         DesktopDuplication = 1,
-        GDI = 2
+        GDI = 2,
+        DX = 3
     }
 }

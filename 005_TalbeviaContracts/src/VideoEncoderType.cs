@@ -29,6 +29,39 @@ namespace Talbevia.Contracts
         VP9,
         
         [Display(Name = "Auto")]
-        Auto
+        Auto,
+
+        [Display(Name = "x264")]
+        X264,
+
+        [Display(Name = "Intel H.264")]
+        INTELH264,
+
+        [Display(Name = "CUDA H.264")]
+        CUDAH264,
+
+        [Display(Name = "Intel H.265")]
+        INTELH265,
+
+        [Display(Name = "CUDA H.265")]
+        CUDAH265,
+
+        [Display(Name = "WebRTC VP8")]
+        WebRTCVP8,
+
+        [Display(Name = "WebRTC H.264")]
+        WebRTCH264,
+
+        [Display(Name = "WebRTC VP9")]
+        WebRTCVP9,
+
+        [Display(Name = "Desktop Duplication")]
+        DesktopDuplication,
+
+        [Display(Name = "Bitmap")]
+        Bitmap,
+
+        [Display(Name = "Graphics Interface")]
+        GraphicsInterface
     }
 }

@@ -6,8 +6,8 @@ using Talbevia.Common.Logging;
 using Talbevia.Common.Threading;
 using Talbevia.Interop;
 using Talbevia.Stores;
-using Cinegy.Extensions;
-using Cinegy.Logging;
+using Calnolin.Extensions;
+using Calnolin.Logging;
 
 namespace Talbevia
 {

@@ -6,7 +6,6 @@ namespace Talbevia.Core.Interop
     /// Enum values are shared with native code; changing any number changes what the engine
     /// receives.
     /// </summary>
-    [System.Runtime.InteropServices.TypeIdentifierAttribute("AE9B3C77-7D35-4ABD-8DAB-68179D86378D", "Talbevia.Core.Interop.ENCODER_TYPE")]
     public enum ENCODER_TYPE
     {
         ET_D2 = 0,
@@ -22,7 +21,6 @@ namespace Talbevia.Core.Interop
         ET_AUTO = 7,
     }
     
-    [System.Runtime.InteropServices.TypeIdentifierAttribute("AE9B3C77-7D35-4ABD-8DAB-68179D86378D", "Talbevia.Core.Interop.ERROR_TYPE")]
     public enum ERROR_TYPE
     {
         /// <summary>
@@ -33,7 +31,6 @@ namespace Talbevia.Core.Interop
         ET_CRITICAL = 2,
     }
     
-    [System.Runtime.InteropServices.TypeIdentifierAttribute("AE9B3C77-7D35-4ABD-8DAB-68179D86378D", "Talbevia.Core.Interop.CHROMA_FORMAT")]
     public enum CHROMA_FORMAT
     {
         /// <summary>
@@ -45,7 +42,6 @@ namespace Talbevia.Core.Interop
         CF_444 = 3
     }
 
-    [System.Runtime.InteropServices.TypeIdentifierAttribute("AE9B3C77-7D35-4ABD-8DAB-68179D86378D", "Talbevia.Core.Interop.AUDIO_GRABBER_TYPE")]
     public enum AUDIO_GRABBER_TYPE
     {
         /// <summary>
@@ -55,7 +51,6 @@ namespace Talbevia.Core.Interop
         AGT_WASAPI = 1,
     }
 
-    [System.Runtime.InteropServices.TypeIdentifierAttribute("AE9B3C77-7D35-4ABD-8DAB-68179D86378D", "Talbevia.Core.Interop.VIDEO_GRABBER_TYPE")]
     public enum VIDEO_GRABBER_TYPE
     {
         /// <summary>
@@ -67,7 +62,6 @@ namespace Talbevia.Core.Interop
         VGT_GDI = 3
     }
 
-    [System.Runtime.InteropServices.TypeIdentifierAttribute("AE9B3C77-7D35-4ABD-8DAB-68179D86378D", "Talbevia.Core.Interop.PIPELINE_TYPE")]
     public enum PIPELINE_TYPE
     {
         PT_NATIVE = 0,

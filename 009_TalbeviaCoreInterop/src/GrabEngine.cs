@@ -7,7 +7,6 @@ namespace Talbevia.Core.Interop
     /// types must not change.
     /// </summary>
     [System.Runtime.InteropServices.StructLayoutAttribute(System.Runtime.InteropServices.LayoutKind.Sequential, Pack = 4)]
-    [System.Runtime.InteropServices.TypeIdentifierAttribute("AE9B3C77-7D35-4ABD-8DAB-68179D86378D", "Talbevia.Core.Interop.RATIONAL")]
     public struct RATIONAL
     {
         public int num;
@@ -20,7 +19,6 @@ namespace Talbevia.Core.Interop
     /// <summary>
     /// Member order defines the vtable layout for this GUID, so new members go at the end only.
     /// </summary>
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [System.Runtime.InteropServices.ComImportAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("8E60390A-95AC-498E-AF17-2944EDBC93A5")]
     [System.Runtime.InteropServices.InterfaceTypeAttribute(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]

@@ -6,7 +6,6 @@ namespace Talbevia.Core.Interop
     /// Embedded COM interop type; the GUID must match the native IEngine interface, and member
     /// order defines the vtable slots, so members must not be reordered or inserted.
     /// </summary>
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [System.Runtime.InteropServices.ComImportAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("339B8886-EFC4-49B1-B628-481424CF2F7D")]
     [System.Runtime.InteropServices.InterfaceTypeAttribute(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]

@@ -4,7 +4,6 @@ namespace Talbevia.Core.Interop
     /// The GUID must match the native callback interface so the engine can query it on the managed
     /// object.
     /// </summary>
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [System.Runtime.InteropServices.ComImportAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("EAFFFC42-549D-4A16-BBA1-60B7D86E68E4")]
     [System.Runtime.InteropServices.InterfaceTypeAttribute(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]

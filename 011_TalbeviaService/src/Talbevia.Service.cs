@@ -6,10 +6,10 @@ namespace Talbevia.Service
     using Talbevia.Common.Extensions;
     using Talbevia.Service.Common;
     using Talbevia.Service.Providers;
-    using Cinegy;
-    using Cinegy.Extensions;
+    using Calnolin;
+    using Calnolin.Extensions;
 
-    using Composition = Cinegy.Composition.CompositionApplication;
+    using Composition = Calnolin.Composition.CompositionApplication;
 
     internal class Program
     {
@@ -44,8 +44,8 @@ namespace Talbevia.Service
                         logger.Fatal($"UnhandledException: {e.ExceptionObject}");
                     };
 
-            var application = new Cinegy.Composition.CompositionWindowsServiceApplication(Common.Composition.Container);
-            application.GenericArguments.Add(Cinegy.Composition.CompositionApplicationModuleArgument.Debug);
+            var application = new Calnolin.Composition.CompositionWindowsServiceApplication(Common.Composition.Container);
+            application.GenericArguments.Add(Calnolin.Composition.CompositionApplicationModuleArgument.Debug);
 
             IDisposable mutex = null;
 
@@ -68,7 +68,7 @@ namespace Talbevia.Service
 
                 // Not-critical errors only go to the console, and only when running as a console
                 // application; everything else is logged as an error.
-                if (e is Cinegy.Composition.CompositionApplicationNotCriticalException)
+                if (e is Calnolin.Composition.CompositionApplicationNotCriticalException)
                 {
                     if (Product.Current.IsConsoleApplication)
                     {

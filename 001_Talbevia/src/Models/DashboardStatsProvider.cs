@@ -1,5 +1,5 @@
 using Talbevia.Contracts.DashboardStats;
-using Cinegy.Extensions;
+using Calnolin.Extensions;
 using JetBrains.Annotations;
 using System;
 using System.Collections.ObjectModel;
@@ -13,9 +13,9 @@ namespace Talbevia.Models
     /// </summary>
     [Export]
     [PartCreationPolicy(CreationPolicy.Shared)]
-    public class DashboardStatsProvider : Cinegy.PropertyStorage
+    public class DashboardStatsProvider : Calnolin.PropertyStorage
     {
-        public static readonly Cinegy.IProperty StatsProperty = Cinegy.Property.Register(new Cinegy.Property<ObservableCollection<Contracts.DashboardStats.DashboardStats>>
+        public static readonly Calnolin.IProperty StatsProperty = Calnolin.Property.Register(new Calnolin.Property<ObservableCollection<Contracts.DashboardStats.DashboardStats>>
         {
             Name = nameof(Stats),
             OwnerType = typeof(DashboardStatsProvider),

@@ -5,8 +5,8 @@ using Talbevia.Common.Security;
 using Talbevia.Contracts;
 using Talbevia.Infrastructure;
 using Talbevia.Infrastructure.Settings;
-using Cinegy.Application;
-using Cinegy.Logging;
+using Calnolin.Application;
+using Calnolin.Logging;
 using JetBrains.Annotations;
 using System.ComponentModel.Composition;
 

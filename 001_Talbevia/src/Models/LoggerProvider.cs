@@ -2,9 +2,9 @@ namespace Talbevia.Models
 {
     using Common;
     using Common.Logging;
-    using Cinegy.Composition;
-    using Cinegy.Logging;
-    using Cinegy.Logging.Extensions;
+    using Calnolin.Composition;
+    using Calnolin.Logging;
+    using Calnolin.Logging.Extensions;
     using Infrastructure.Common;
     using Interop;
     using Microsoft.Practices.Prism.Logging;
@@ -53,7 +53,7 @@ namespace Talbevia.Models
             Logger.Info("---------------------------------------------");
         }
 
-        public Cinegy.Logging.ILogger Logger { get; }
+        public Calnolin.Logging.ILogger Logger { get; }
 
         public void Log(string message, Category category, Priority priority)
         {

@@ -2,8 +2,8 @@ namespace Talbevia.Models
 {
     using System.Collections.Generic;
     using System.Linq;
-    using Cinegy;
-    using Cinegy.Extensions;
+    using Calnolin;
+    using Calnolin.Extensions;
     using Common;
     using Common.DeviceEnumerators;
     using Infrastructure;

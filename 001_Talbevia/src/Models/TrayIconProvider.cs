@@ -10,11 +10,11 @@ namespace Talbevia.Models
     using System.Windows.Controls;
     using System.Windows.Media.Imaging;
     using AggregatorEvents;
-    using Cinegy;
-    using Cinegy.Extensions;
-    using Cinegy.Logging;
-    using Cinegy.Presentation.Utils;
-    using Cinegy.Windows.Input;
+    using Calnolin;
+    using Calnolin.Extensions;
+    using Calnolin.Logging;
+    using Calnolin.Presentation.Utils;
+    using Calnolin.Windows.Input;
     using Common.Logging;
     using Infrastructure;
     using Infrastructure.Common;

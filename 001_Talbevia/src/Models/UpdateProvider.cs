@@ -4,7 +4,7 @@ namespace Talbevia.Models
     using System.Net.Http;
     using System.Threading;
     using System.Threading.Tasks;
-    using Cinegy;
+    using Calnolin;
     using Newtonsoft.Json;
 
     // ReSharper disable UnusedAutoPropertyAccessor.Local

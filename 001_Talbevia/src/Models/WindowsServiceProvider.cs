@@ -3,14 +3,14 @@ namespace Talbevia.Models
     using System.ComponentModel.Composition;
     using System.ServiceProcess;
     using Infrastructure.Common;
-    using Cinegy.Logging;
-    using Cinegy.Security.Principal;
-    using Cinegy.ServiceProcess;
+    using Calnolin.Logging;
+    using Calnolin.Security.Principal;
+    using Calnolin.ServiceProcess;
     using System;
     using System.IO;
 
     [Export, PartCreationPolicy(CreationPolicy.Shared)]
-    public class WindowsServiceProvider : Cinegy.ServiceProcess.WindowsServiceProvider, IPartImportsSatisfiedNotification
+    public class WindowsServiceProvider : Calnolin.ServiceProcess.WindowsServiceProvider, IPartImportsSatisfiedNotification
     {
         public const string DefaultIdentifier = "TalbeviaService";
 

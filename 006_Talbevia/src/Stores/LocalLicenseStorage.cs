@@ -23,7 +23,7 @@ namespace Talbevia.Stores
                 throw new ArgumentException(nameof(key));
 
             license = null;
-            if (Core.CheckLicense() < 0)
+            if (Interop.Core.CheckLicense() < 0)
                 return false;
 
             license = new LocalLicense("Machine", key);

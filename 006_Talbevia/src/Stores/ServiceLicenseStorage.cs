@@ -18,7 +18,7 @@ namespace Talbevia.Stores
         public ServiceLicenseStorage()
         {
             // The manager is opened with the native product version, cut down to 16 bits.
-            var info = Core.GetLicenseInfo();
+            var info = Interop.Core.GetLicenseInfo();
 
             var manager = new LicenseManager(
                 Product.Current.Name,

@@ -1,8 +1,8 @@
 using System.Linq;
 using System.Reflection;
-using Cinegy;
+using Calnolin;
 using Talbevia.Common.Extensions;
-using Cinegy.Common;
+using Calnolin.Common;
 
 namespace Talbevia.Infrastructure.Common
 {

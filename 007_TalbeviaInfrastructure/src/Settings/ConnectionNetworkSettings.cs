@@ -1,12 +1,12 @@
 namespace Talbevia.Infrastructure.Settings
 {
-    public class ConnectionNetworkSettings : Cinegy.PropertyStorage
+    public class ConnectionNetworkSettings : Calnolin.PropertyStorage
     {
         /// <summary>
         /// Off by default. The transport mode is stored independently of Protocol.
         /// </summary>
-        public static readonly Cinegy.IProperty CBRTransportProperty = Cinegy.Property.Register<bool>(
-            new Cinegy.Property<bool>() { Name = nameof(CBRTransport), OwnerType = typeof(ConnectionNetworkSettings), DefaultValueAction = () => false });
+        public static readonly Calnolin.IProperty CBRTransportProperty = Calnolin.Property.Register<bool>(
+            new Calnolin.Property<bool>() { Name = nameof(CBRTransport), OwnerType = typeof(ConnectionNetworkSettings), DefaultValueAction = () => false });
 
         public bool CBRTransport
         {
@@ -17,8 +17,8 @@ namespace Talbevia.Infrastructure.Settings
         /// <summary>
         /// UDP is the default protocol.
         /// </summary>
-        public static readonly Cinegy.IProperty ProtocolProperty = Cinegy.Property.Register<NetworkSettings.Protocol>(
-            new Cinegy.Property<NetworkSettings.Protocol>() { Name = nameof(Protocol), OwnerType = typeof(ConnectionNetworkSettings), DefaultValueAction = () => NetworkSettings.Protocol.UDP });
+        public static readonly Calnolin.IProperty ProtocolProperty = Calnolin.Property.Register<NetworkSettings.Protocol>(
+            new Calnolin.Property<NetworkSettings.Protocol>() { Name = nameof(Protocol), OwnerType = typeof(ConnectionNetworkSettings), DefaultValueAction = () => NetworkSettings.Protocol.UDP });
 
         public NetworkSettings.Protocol Protocol
         {
@@ -30,8 +30,8 @@ namespace Talbevia.Infrastructure.Settings
         /// Default delay is 120. The property is unsigned, so negative values cannot be stored, and
         /// there is no upper bound.
         /// </summary>
-        public static readonly Cinegy.IProperty SRTDelayProperty = Cinegy.Property.Register<uint>(
-            new Cinegy.Property<uint>() { Name = nameof(SRTDelay), OwnerType = typeof(ConnectionNetworkSettings), DefaultValueAction = () => 120 });
+        public static readonly Calnolin.IProperty SRTDelayProperty = Calnolin.Property.Register<uint>(
+            new Calnolin.Property<uint>() { Name = nameof(SRTDelay), OwnerType = typeof(ConnectionNetworkSettings), DefaultValueAction = () => 120 });
 
         public uint SRTDelay
         {

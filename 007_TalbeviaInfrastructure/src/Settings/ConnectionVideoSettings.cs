@@ -1,6 +1,6 @@
 using Talbevia.Contracts;
-using Cinegy;
-using Cinegy.Extensions;
+using Calnolin;
+using Calnolin.Extensions;
 using System.Collections.Generic;
 
 namespace Talbevia.Infrastructure.Settings

@@ -1,8 +1,8 @@
 using System.Security.Cryptography.X509Certificates;
 using Talbevia.Common.Security;
-using Cinegy;
-using Cinegy.Application;
-using Cinegy.Serialization;
+using Calnolin;
+using Calnolin.Application;
+using Calnolin.Serialization;
 
 namespace Talbevia.Infrastructure.Settings
 {

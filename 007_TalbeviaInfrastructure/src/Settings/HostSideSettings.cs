@@ -1,7 +1,7 @@
 using Talbevia.Common.Security;
 using Talbevia.Contracts;
-using Cinegy;
-using Cinegy.Serialization;
+using Calnolin;
+using Calnolin.Serialization;
 using System;
 
 namespace Talbevia.Infrastructure.Settings

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Cinegy;
-using Cinegy.Application;
+using Calnolin;
+using Calnolin.Application;
 
 namespace Talbevia.Infrastructure.Settings
 {

@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel.DataAnnotations;
 using Talbevia.Contracts;
-using Cinegy;
+using Calnolin;
 
 namespace Talbevia.Infrastructure.Settings
 {
@@ -14,7 +14,7 @@ namespace Talbevia.Infrastructure.Settings
         {
             Name = "AudioEncoderType",
             OwnerType = typeof(ScreencastSettings),
-            DefaultValueAction = () => AudioEncoderType.Aac,
+            DefaultValueAction = () => AudioEncoderType.AAC,
         });
 
         public static readonly IProperty VideoEncoderTypeProperty = Property.Register<VideoEncoderType>(new Property<VideoEncoderType>

@@ -5,7 +5,7 @@ namespace Talbevia.Service.Common
     using System.IO;
     using System.Reflection;
 
-    using Cinegy.Composition;
+    using Calnolin.Composition;
 
     using Microsoft.Practices.ServiceLocation;
 

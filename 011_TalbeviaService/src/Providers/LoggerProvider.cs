@@ -2,10 +2,10 @@ namespace Talbevia.Service.Providers
 {
     using System.ComponentModel.Composition;
 
-    using Cinegy;
-    using Cinegy.Logging;
-    using Cinegy.Logging.Extensions;
-    using Cinegy.Composition;
+    using Calnolin;
+    using Calnolin.Logging;
+    using Calnolin.Logging.Extensions;
+    using Calnolin.Composition;
 
     using Talbevia.Common.Logging;
     using Talbevia.Common;
@@ -71,7 +71,7 @@ namespace Talbevia.Service.Providers
 
         #region Properties
 
-        public Cinegy.Logging.ILogger Logger { get; }
+        public Calnolin.Logging.ILogger Logger { get; }
 
         #endregion
     }

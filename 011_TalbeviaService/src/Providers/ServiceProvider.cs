@@ -8,9 +8,9 @@ namespace Talbevia.Service.Providers
     using Talbevia.Infrastructure;
     using Talbevia.Interaction;
     
-    using Cinegy.ServiceProcess;
-    using Cinegy.Logging;
-    using Cinegy.Extensions;
+    using Calnolin.ServiceProcess;
+    using Calnolin.Logging;
+    using Calnolin.Extensions;
 
     using Talbevia.Common.Logging;
     

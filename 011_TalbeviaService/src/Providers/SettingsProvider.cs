@@ -4,9 +4,9 @@ namespace Talbevia.Service.Providers
 
     using Talbevia.Infrastructure.Settings;
 
-    using Cinegy.Application;
-    using Cinegy.Application.Settings.Serializers;
-    using Cinegy.Application.Settings.Vaults;
+    using Calnolin.Application;
+    using Calnolin.Application.Settings.Serializers;
+    using Calnolin.Application.Settings.Vaults;
 
     using Talbevia.Common;
     using Talbevia.Common.Logging;
@@ -38,7 +38,7 @@ namespace Talbevia.Service.Providers
 
         #region Properties
 
-        private Cinegy.Logging.ILogger Logger { get; }
+        private Calnolin.Logging.ILogger Logger { get; }
 
         #endregion
     }

@@ -9,7 +9,7 @@ namespace Talbevia.Common
 
         public static void Check()
         {
-            if (Core.CheckLicense() < 0)
+            if (Interop.Core.CheckLicense() < 0)
                 throw new Exception("License is invalid!");
 
 

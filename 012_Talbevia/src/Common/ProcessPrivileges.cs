@@ -6,6 +6,7 @@ namespace Talbevia.Common
     public enum ProcessPrivileges
     {
         Default,
-        System
+        System,
+        CurrentImpersonated
     }
 }

@@ -5,24 +5,25 @@ using System.Runtime.InteropServices;
 namespace Talbevia.Core.Interop
 {
     /// <summary>
-    /// COM interface bound by GUID. The member order must match the native vtable.
+    /// Extends IDevice. The inherited members come first in the vtable.
     /// </summary>
-    [Guid("3B5A31A1-FE03-46B2-B9BB-FF013B73CB5A")]
+    [Guid("254B3B2F-85F6-47A7-96BE-1A6C95CC3062")]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     [ComImport]
-    [TypeIdentifier]
-    public interface IDevice
+    public interface IDisplayDevice : IDevice
     {
-        [DispId(1610678272)]
-        string Name
+        /// <summary>
+        /// The property order must follow the native interface layout.
+        /// </summary>
+        [DispId(1610743810)]
+        bool IsPrimary
         {
             [MethodImpl(MethodImplOptions.InternalCall)]
-            [return: MarshalAs(UnmanagedType.BStr)]
             get;
         }
 
-        [DispId(1610678273)]
-        ulong ID
+        [DispId(1610743812)]
+        uint OrdinalNumber
         {
             [MethodImpl(MethodImplOptions.InternalCall)]
             get;

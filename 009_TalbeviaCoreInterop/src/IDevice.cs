@@ -5,26 +5,23 @@ using System.Runtime.InteropServices;
 namespace Talbevia.Core.Interop
 {
     /// <summary>
-    /// Extends IDevice. The inherited members come first in the vtable.
+    /// COM interface bound by GUID. The member order must match the native vtable.
     /// </summary>
-    [Guid("254B3B2F-85F6-47A7-96BE-1A6C95CC3062")]
+    [Guid("3B5A31A1-FE03-46B2-B9BB-FF013B73CB5A")]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     [ComImport]
-    [TypeIdentifier]
-    public interface IDisplayDevice : IDevice
+    public interface IDevice
     {
-        /// <summary>
-        /// The property order must follow the native interface layout.
-        /// </summary>
-        [DispId(1610743810)]
-        bool IsPrimary
+        [DispId(1610678272)]
+        string Name
         {
             [MethodImpl(MethodImplOptions.InternalCall)]
+            [return: MarshalAs(UnmanagedType.BStr)]
             get;
         }
 
-        [DispId(1610743812)]
-        uint OrdinalNumber
+        [DispId(1610678273)]
+        ulong ID
         {
             [MethodImpl(MethodImplOptions.InternalCall)]
             get;

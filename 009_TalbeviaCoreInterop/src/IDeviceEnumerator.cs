@@ -7,7 +7,6 @@ namespace Talbevia.Core.Interop
     [Guid("1308BF14-F53C-4593-B5DA-D55246CADB0B")]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     [ComImport]
-    [TypeIdentifier]
     public interface IDeviceEnumerator
     {
         /// <summary>
