@@ -90,7 +90,7 @@ namespace Talbevia.Common
         /// <param name="args">Trigger event args</param>
         public void Fire(TTrigger trigger, object args)
         {
-            var triggers = Transitions[State];
+            Transitions.TryGetValue(State, out var triggers);
 
             if (triggers == null)
             {

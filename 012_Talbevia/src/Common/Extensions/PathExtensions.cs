@@ -21,7 +21,7 @@ namespace Talbevia.Common.Extensions
             path1 = Path.GetFullPath(path1)?.Trim(DirectorySeparators);
             path2 = Path.GetFullPath(path2)?.Trim(DirectorySeparators);
 
-            if (string.IsNullOrEmpty(path1) || string.IsNullOrEmpty(path2))
+            if (string.IsNullOrEmpty(path1) && string.IsNullOrEmpty(path2))
             {
                 return true;
             }

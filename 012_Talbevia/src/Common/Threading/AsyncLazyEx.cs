@@ -146,7 +146,8 @@ namespace Talbevia.Common.Threading
                 await ResetValueAsync();
             }
             catch
-            { /* No-op */
+            { // The disposer failed: the value is dropped all the same, so it is not handed out again.
+                _value = null;
             }
         }
     }

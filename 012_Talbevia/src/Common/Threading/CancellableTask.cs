@@ -100,7 +100,7 @@ namespace Talbevia.Common.Threading
             {
                 using (_locker.Lock())
                 {
-                    return _task != null;
+                    return _task != null && !_task.IsCompleted;
                 }
             }
         }
