@@ -311,11 +311,10 @@ namespace Talbevia.Communication
             }
             finally
             {
-                // Asks the helper to exit before it is waited on and killed; the write is not
-                // awaited.
-                ProcessChannel?.WriteAndFlushSafeAsync(new ProcessExitCommand());
+                // Asks the helper to exit and gives it time to do so before it is killed.
+                await (ProcessChannel?.WriteAndFlushSafeAsync(new ProcessExitCommand()) ?? Task.CompletedTask);
 
-                CloseProcess();
+                CloseProcess(5000);
             }
 
             Logger.Trace("Remote process thread is stopped");

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using DotNetty.Buffers;
 
@@ -11,7 +13,7 @@ namespace Talbevia.Networking
         {
             if (stream == null) throw new ArgumentNullException(nameof(stream));
 
-            BinaryFormatter formatter = new BinaryFormatter();
+            BinaryFormatter formatter = CreateFormatter();
             return formatter.Deserialize(stream);
         }
 
@@ -36,7 +38,7 @@ namespace Talbevia.Networking
             if (value == null) throw new ArgumentNullException(nameof(value));
             if (stream == null) throw new ArgumentNullException(nameof(stream));
 
-            BinaryFormatter formatter = new BinaryFormatter();
+            BinaryFormatter formatter = CreateFormatter();
             formatter.Serialize(stream, value);
         }
 
@@ -60,9 +62,59 @@ namespace Talbevia.Networking
         {
             using (MemoryStream stream = new MemoryStream())
             {
-                BinaryFormatter formatter = new BinaryFormatter();
+                BinaryFormatter formatter = CreateFormatter();
                 formatter.Serialize(stream, value);
                 return stream.Length;
+            }
+        }
+
+        /// <summary>
+        /// IP addresses travel as their bytes and scope: the runtime's read-only instances
+        /// (IPAddress.Any, Loopback, ...) cannot be serialized as they are, and an address's cached
+        /// text would otherwise change the size of what is sent.
+        /// </summary>
+        private static BinaryFormatter CreateFormatter()
+        {
+            return new BinaryFormatter { SurrogateSelector = new AddressSurrogateSelector() };
+        }
+
+        private class AddressSurrogateSelector : ISurrogateSelector, ISerializationSurrogate
+        {
+            private ISurrogateSelector _next;
+
+            public void ChainSelector(ISurrogateSelector selector) => _next = selector;
+
+            public ISurrogateSelector GetNextSelector() => _next;
+
+            public ISerializationSurrogate GetSurrogate(Type type, StreamingContext context, out ISurrogateSelector selector)
+            {
+                selector = this;
+                return typeof(IPAddress).IsAssignableFrom(type) ? this : null;
+            }
+
+            public void GetObjectData(object obj, SerializationInfo info, StreamingContext context)
+            {
+                var address = (IPAddress)obj;
+                info.SetType(typeof(SerializedAddress));
+                info.AddValue(nameof(SerializedAddress.Bytes), address.GetAddressBytes());
+                info.AddValue(nameof(SerializedAddress.ScopeId), address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetworkV6 ? address.ScopeId : 0L);
+            }
+
+            public object SetObjectData(object obj, SerializationInfo info, StreamingContext context, ISurrogateSelector selector)
+            {
+                throw new NotSupportedException();
+            }
+        }
+
+        [Serializable]
+        private class SerializedAddress : IObjectReference
+        {
+            public byte[] Bytes;
+            public long ScopeId;
+
+            public object GetRealObject(StreamingContext context)
+            {
+                return Bytes.Length == 4 ? new IPAddress(Bytes) : new IPAddress(Bytes, ScopeId);
             }
         }
     }

@@ -14,7 +14,7 @@ namespace Talbevia.Networking
             {
                 if (_initialized) return;
                 _initialized = true;
-                InternalLoggerFactory.DefaultFactory.AddConsole(LogLevel.Information, false);
+                InternalLoggerFactory.DefaultFactory = LoggerFactory.Create(builder => builder.AddConsole().SetMinimumLevel(LogLevel.Information));
             }
         }
     }
