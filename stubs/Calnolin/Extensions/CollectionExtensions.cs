@@ -1,6 +1,7 @@
 // Stand-in for the application framework (Calnolin): collection helpers.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Calnolin.Extensions
 {
@@ -14,6 +15,48 @@ namespace Calnolin.Extensions
             {
                 action(item);
             }
+        }
+
+        /// <summary>
+        /// True when both hold the same items as many times each, in any order; two nulls are equal.
+        /// </summary>
+        public static bool ItemsEqual<T>(this IEnumerable<T> items, IEnumerable<T> other)
+        {
+            if (items == null || other == null)
+            {
+                return items == null && other == null;
+            }
+
+            var rest = other.ToList();
+            foreach (var item in items)
+            {
+                var index = rest.FindIndex(o => EqualityComparer<T>.Default.Equals(o, item));
+                if (index < 0)
+                {
+                    return false;
+                }
+
+                rest.RemoveAt(index);
+            }
+
+            return rest.Count == 0;
+        }
+
+        /// <summary>
+        /// Replaces the collection's items with the given ones.
+        /// </summary>
+        public static void Set<T>(this ICollection<T> collection, IEnumerable<T> items)
+        {
+            if (collection == null) throw new ArgumentNullException(nameof(collection));
+
+            var list = items?.ToList() ?? new List<T>();
+            collection.Clear();
+            list.ForEach(collection.Add);
+        }
+
+        public static ManagedList<T> ToManagedList<T>(this IEnumerable<T> items)
+        {
+            return new ManagedList<T>(items ?? Enumerable.Empty<T>());
         }
     }
 }
