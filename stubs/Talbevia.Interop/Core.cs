@@ -7,7 +7,7 @@ using Talbevia.Core.Interop;
 
 namespace Talbevia.Interop
 {
-    public static class Core
+    public static partial class Core
     {
         /// <summary>
         /// The stand-in holds no licence: every check is refused.

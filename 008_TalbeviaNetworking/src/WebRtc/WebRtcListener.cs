@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using Calnolin.Logging;
+using Talbevia.Contracts;
 using Talbevia.Networking.Extensions;
 using DotNetty.Transport.Bootstrapping;
 using DotNetty.Transport.Channels;
