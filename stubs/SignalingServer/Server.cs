@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace Signaling
@@ -47,7 +48,7 @@ namespace Signaling
                         return;
                     }
 
-                    Task.Factory.StartNew(() => Serve(new Connection(client)), TaskCreationOptions.LongRunning);
+                    new Thread(() => Serve(new Connection(client))) { IsBackground = true }.Start();
                 }
             });
         }

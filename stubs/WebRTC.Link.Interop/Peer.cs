@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 
 namespace WebRTC.Link.Interop
 {
@@ -79,7 +78,9 @@ namespace WebRTC.Link.Interop
                 throw new InvalidOperationException("Peer is not bound");
             }
 
-            Task.Factory.StartNew(() =>
+            // Like the native library, the peer works and calls back on threads of its own, never on the caller's
+            // (an event loop, say).
+            new Thread(() =>
             {
                 try
                 {
@@ -96,7 +97,7 @@ namespace WebRTC.Link.Interop
                 }
 
                 Run();
-            }, TaskCreationOptions.LongRunning);
+            }) { IsBackground = true }.Start();
         }
 
         public void RequestStats()

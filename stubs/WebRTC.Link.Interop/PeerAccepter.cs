@@ -2,7 +2,7 @@
 // server stand-in and, for each peer that connects to that id, opens a connection that the server joins to the
 // peer's, and hands over a Peer on it.
 using System;
-using System.Threading.Tasks;
+using System.Threading;
 
 namespace WebRTC.Link.Interop
 {
@@ -29,7 +29,8 @@ namespace WebRTC.Link.Interop
             LocalId = new Id(reply[1], reply[2]);
             _connection.Relay();
 
-            Task.Factory.StartNew(Listen, TaskCreationOptions.LongRunning);
+            // Like the native library, the accepter works and calls back on threads of its own.
+            new Thread(Listen) { IsBackground = true }.Start();
         }
 
         public void Close()
@@ -46,7 +47,7 @@ namespace WebRTC.Link.Interop
                 {
                     // "INCOMING", session: a peer is connecting to this id.
                     var session = _connection.Receive()[1];
-                    Task.Factory.StartNew(() => Accept(session), TaskCreationOptions.LongRunning);
+                    new Thread(() => Accept(session)) { IsBackground = true }.Start();
                 }
             }
             catch (Exception ex)
