@@ -149,7 +149,9 @@ namespace Talbevia.Networking.WebRtc
         protected override void DoRegister()
         {
             _isRegistered = true;
-            Pipeline.Read();
+            // Read once registration has finished: DoRegister runs before the channel's handlers
+            // are added, and what an accepted channel has queued would pass them by.
+            EventLoop.Execute(() => Pipeline.Read());
         }
 
         protected override void DoDisconnect()
@@ -327,9 +329,6 @@ namespace Talbevia.Networking.WebRtc
             _remoteAddress = new IPEndPoint(_peer.RemoveAddress, 0);
             _state = State.Connected;
 
-            // The channel fires itself as a read message before it becomes active.
-            Pipeline.FireChannelRead(this);
-            Pipeline.FireChannelReadComplete();
             Pipeline.FireChannelActive();
         }
 
@@ -340,7 +339,16 @@ namespace Talbevia.Networking.WebRtc
                 throw new InvalidOperationException("Peer is not assigned");
             }
 
-            await _peer.AcceptAsync();
+            try
+            {
+                await _peer.AcceptAsync();
+            }
+            catch
+            {
+                // As with a failed connect, a failed accept closes the channel and its peer.
+                DoClose();
+                throw;
+            }
 
             _isRelayUsed = _peer.IsRelayUsed;
             _localAddress = new IPEndPoint(_peer.LocalAddress, 0);

@@ -114,10 +114,19 @@ namespace Talbevia.Networking.WebRtc
 			var channel = new WebRtcChannel(this, new WebRtcPeer(peer, Configuration.ConnectTimeout));
 
 			// The accept runs off the native callback thread; if DoAccept throws, the channel is
-			// never fired and the exception stays in the unobserved task.
+			// never fired: DoAccept has closed it, and the exception is reported here.
 			Task.Run(async () =>
 			{
-				await channel.DoAccept();
+				try
+				{
+					await channel.DoAccept();
+				}
+				catch (Exception ex)
+				{
+					Pipeline.FireExceptionCaught(ex);
+					return;
+				}
+
 				Pipeline.FireChannelRead(channel);
 				Pipeline.FireChannelReadComplete();
 			});
