@@ -14,6 +14,7 @@ using Talbevia.Contracts;
 using Talbevia.Handlers;
 using Talbevia.Networking;
 using Talbevia.Networking.Extensions;
+using Talbevia.Networking.WebRtc;
 using Calnolin.Extensions;
 using DotNetty.Transport.Channels;
 using Nito.AsyncEx;
@@ -21,9 +22,9 @@ using Nito.AsyncEx;
 namespace Talbevia
 {
     /// <summary>
-    /// Hosts this machine's screen for viewers: listens on the configured end points, lets in the
-    /// viewers that authorize with one of the host's passwords while a licence is held, and keeps
-    /// the Remote helper's destinations in step with the viewers' descriptors.
+    /// Hosts this machine's screen for viewers: listens on the TCP and WebRTC end points it is
+    /// given, lets in the viewers that authorize with one of the host's passwords while a licence
+    /// is held, and keeps the Remote helper's destinations in step with the viewers' descriptors.
     /// </summary>
     public class Host : CommunicationNodeBase, IConnectionCallback, IAuthorizationCallback, IDataCallback<ClientDescriptor>, IErrorCallback
     {
@@ -85,10 +86,17 @@ namespace Talbevia
 
         protected override INetworkNode CreateNetworkNode()
         {
-            var factories = new List<NetworkNodeFactory>
+            var factories = new List<NetworkNodeFactory>();
+
+            if (_settings.TcpEndPoint != null)
             {
-                (handlers, logger) => new TcpListener(new TcpSettings { LocalEndPoint = _settings.TcpEndPoint, PasswordManager = _passwordManager, ReuseAddress = true }, handlers, logger)
-            };
+                factories.Add((handlers, logger) => new TcpListener(new TcpSettings { LocalEndPoint = _settings.TcpEndPoint, PasswordManager = _passwordManager, ReuseAddress = true }, handlers, logger));
+            }
+
+            if (_settings.WebRtcEndPoint != null)
+            {
+                factories.Add((handlers, logger) => new WebRtcListener(new WebRtcSettings { LocalEndPoint = _settings.WebRtcEndPoint, SignalingSettings = _settings.WebRtcSignalingSettings, PasswordManager = _passwordManager }, handlers, logger));
+            }
 
             var channelHandlers = new List<Func<IChannelHandler>>
             {

@@ -23,6 +23,10 @@ namespace Talbevia.Tests.Helper
             client.StartAsync().Wait();
             exit.Wait();
             client.StopAsync().Wait();
+
+            // Lets DotNetty's loop thread leave its last task: Mono aborts it at exit otherwise,
+            // and the abort surfaces as an unhandled exception (exit code 1).
+            Thread.Sleep(200);
             return 0;
         }
 

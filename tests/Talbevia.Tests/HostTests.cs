@@ -87,7 +87,9 @@ namespace Talbevia.Tests
             Assert.True(NetworkingTests.SpinWaitFor(() => ReadShared(RemoteLog(data)).Contains("Remove: display 0, video [], audio []")));
 
             // Stopping the host closes its viewers and its listener.
-            var second = await Viewer(endPoint, HostPassword, received).StartAsync();
+            var secondReceived = new ConcurrentQueue<object>();
+            var second = await Viewer(endPoint, HostPassword, secondReceived).StartAsync();
+            Assert.True(NetworkingTests.SpinWaitFor(() => secondReceived.Any()));
             await host.StopAsync();
             Assert.True(second.CloseCompletion.Wait(5000));
             await Assert.ThrowsAnyAsync<Exception>(() => Viewer(endPoint, HostPassword, received).StartAsync());
