@@ -334,7 +334,7 @@ namespace Talbevia.Infrastructure
 
         private void FireBroken(Exception exception)
         {
-            Event.InvokeSafe(HostBroken, this, new HostErrorEventArgs(exception, isRecoverable: true));
+            Event.InvokeSafe(HostBroken, this, new HostErrorEventArgs(exception, recoverable: true));
         }
 
         private void FireClientsUpdated(IEnumerable<HostClient> clients)
@@ -349,7 +349,7 @@ namespace Talbevia.Infrastructure
 
         private void FireFailed(Exception exception)
         {
-            Event.InvokeSafe(HostFailed, this, new HostErrorEventArgs(exception, isRecoverable: false));
+            Event.InvokeSafe(HostFailed, this, new HostErrorEventArgs(exception, recoverable: false));
         }
 
         private void FireStateChanged(HostState oldState, HostState newState)

@@ -7,6 +7,7 @@ namespace Talbevia.Service
     using Talbevia.Service.Common;
     using Talbevia.Service.Providers;
     using Calnolin;
+    using Calnolin.Common;
     using Calnolin.Extensions;
 
     using Composition = Calnolin.Composition.CompositionApplication;
@@ -54,6 +55,9 @@ namespace Talbevia.Service
                 // The lock is taken before settings load and the service runs, so a second
                 // instance never reaches either step.
                 mutex = GetServiceMutex();
+
+                // Registers the serializers (the Password one among them) before the settings load.
+                FoundationComposition.Initialize();
 
                 Common.Composition.Container.GetExportedValue<SettingsProvider>().Load();
 

@@ -1,13 +1,12 @@
 using System;
 using System.Diagnostics;
-using System.IO;
 using System.Threading;
 using CommandLine;
+using Talbevia.Common;
 using Talbevia.Common.Logging;
 using Talbevia.Communication;
-using NLog;
-using NLog.Config;
-using NLog.Targets;
+using Calnolin.Logging;
+using Calnolin.Logging.Extensions;
 
 namespace Talbevia.Remote
 {
@@ -45,17 +44,15 @@ namespace Talbevia.Remote
         }
 
         /// <summary>
-        /// Logs to Logs/Talbevia.Remote.log in the folder named by TALBEVIA_DATA, else in the
-        /// machine's application data folder.
+        /// Logs to Talbevia.Remote.log in the machine's settings folder, as the service does.
         /// </summary>
         private static void SetupLogging(RemoteProcessOptions options)
         {
-            var folder = Environment.GetEnvironmentVariable("TALBEVIA_DATA")
-                         ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Talbevia");
-            var configuration = new LoggingConfiguration();
-            var file = new FileTarget("file") { FileName = Path.Combine(folder, "Logs", "Talbevia.Remote.log") };
-            configuration.AddRule(LogLevel.FromOrdinal((int)options.Verbosity), LogLevel.Fatal, file);
-            LogManager.Configuration = configuration;
+            LoggerFactory.Setup(configuration => configuration.ToFile(new FileConfiguration
+            {
+                OutputDirectory = SettingsHelper.GetSettingsFolder(Environment.SpecialFolder.CommonApplicationData),
+                MinimumLogLevel = NLog.LogLevel.FromOrdinal((int)options.Verbosity)
+            }));
 
             TalbeviaLogManager.SetLoggerFromNLog("Talbevia.Remote");
         }

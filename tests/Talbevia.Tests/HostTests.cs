@@ -44,7 +44,7 @@ namespace Talbevia.Tests
             return new MediaStream(new MediaSettings(), new MediaConnectionSettings(entry, audio), null);
         }
 
-        internal static string RemoteLog(string data) => Path.Combine(data, "Logs", "Talbevia.Remote.log");
+        internal static string RemoteLog(string data) => Path.Combine(data, "Talbevia.Remote.log");
 
         internal static string ReadShared(string path)
         {

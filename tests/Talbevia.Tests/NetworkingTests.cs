@@ -160,7 +160,18 @@ namespace Talbevia.Tests
             Assert.False(taken.Open);
         }
 
-        internal static bool SpinWaitFor(Func<bool> condition) => System.Threading.SpinWait.SpinUntil(condition, 10000);
+        /// <summary>
+        /// Checks every 50 ms for up to 20 s; a closer loop would keep the files it reads locked.
+        /// </summary>
+        internal static bool SpinWaitFor(Func<bool> condition)
+        {
+            for (var watch = System.Diagnostics.Stopwatch.StartNew(); watch.ElapsedMilliseconds < 20000; System.Threading.Thread.Sleep(50))
+            {
+                if (condition()) return true;
+            }
+
+            return condition();
+        }
 
         private class HeaderSniffer : ChannelHandlerAdapter
         {

@@ -7,7 +7,7 @@ namespace Talbevia.Service.Common
 
     using Calnolin.Composition;
 
-    using Microsoft.Practices.ServiceLocation;
+    using CommonServiceLocator;
 
     internal static class Composition
     {

@@ -42,7 +42,7 @@ namespace Talbevia.Service.Providers
             PasswordProvider passwordProvider)
             : base(
                 loggerProvider.Logger,
-                isServiceMode: true)
+                initializeInConstructor: true)
         {
             //write whatever default state when service is not yet initialized
             ServiceState.WriteToFile(new ServiceState());

@@ -245,10 +245,16 @@ namespace Talbevia.Service.Providers
 
             Logger.Error(message);
 
-            // An unrecoverable host error ends the whole process with exit code -1.
+            // An unrecoverable host error ends the whole process with exit code -1. The exit runs
+            // on another thread, after the host controller has ended: this handler runs on the
+            // controller's loop, which nothing may wait for while the process exits.
             if (!args.Recoverable)
             {
-                Environment.Exit(-1);
+                System.Threading.Tasks.Task.Run(() =>
+                {
+                    HostController.Free();
+                    Environment.Exit(-1);
+                });
             }
         }
 

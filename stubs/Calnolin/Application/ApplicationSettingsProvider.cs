@@ -23,7 +23,8 @@ namespace Calnolin.Application
         public T Settings { get; }
 
         /// <summary>
-        /// Reads the stored settings into Settings; with nothing stored yet, Settings keeps its defaults.
+        /// Reads the stored settings into Settings; with nothing stored yet, Settings keeps its defaults and they
+        /// are stored.
         /// </summary>
         public void Load()
         {
@@ -33,6 +34,10 @@ namespace Calnolin.Application
                 if (content != null)
                 {
                     _serializer.Deserialize(content, Settings);
+                }
+                else
+                {
+                    _vault.Write(typeof(T).Name, _serializer.Serialize(Settings));
                 }
             }
         }

@@ -1,6 +1,7 @@
 // Stand-in for the application framework (Calnolin): runs the container's exported IServiceImplementation. The
 // Windows service control manager is not here, so the service is always hosted by this process as a console program,
-// as with the debug argument: started, then stopped on Enter, Ctrl+C or the end of standard input.
+// as with the debug argument: started, then stopped on Enter, Ctrl+C or the end of standard input; the container's
+// parts are disposed at the end.
 using System;
 using System.ComponentModel.Composition.Hosting;
 using System.Threading;
@@ -47,6 +48,9 @@ namespace Calnolin.Composition
                 {
                     Console.CancelKeyPress -= onCancel;
                     service.Dispose();
+
+                    // The application's parts (the service's own among them) end with it.
+                    Container.Dispose();
                 }
             }
         }

@@ -1,16 +1,19 @@
+using System;
 using System.ComponentModel;
 using System.Net;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 
-namespace Talbevia.Notifier
+namespace Talbevia.Infrastructure
 {
     /// <summary>
     /// Represents a connected client
     /// This class triggers an async DNS look up on the provided IP address
-    /// to get the DNS hostname for UI display purposes
+    /// to get the DNS hostname for UI display purposes. Clients are equal when their addresses
+    /// are; they travel to the notifier as they are.
     /// </summary>
-    public class ConnectedClient:INotifyPropertyChanged
+    [Serializable]
+    public class HostClient:INotifyPropertyChanged
     {
         private IPAddress _address;
         private string _hostName;
@@ -51,7 +54,7 @@ namespace Talbevia.Notifier
         /// Creates a new instance of this class with a client IP address specified
         /// </summary>
         /// <param name="address"></param>
-        public ConnectedClient(IPAddress address)
+        public HostClient(IPAddress address)
         {
             Address = address;
             // Placeholder shown until the background lookup replaces it. That later set raises
@@ -62,7 +65,23 @@ namespace Talbevia.Notifier
             Task.Run(() => HostName = Dns.GetHostEntry(Address).HostName);
         }
 
+        [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
+
+        public override bool Equals(object obj)
+        {
+            return obj is HostClient other && Equals(Address, other.Address);
+        }
+
+        public override int GetHashCode()
+        {
+            return Address?.GetHashCode() ?? 0;
+        }
+
+        public override string ToString()
+        {
+            return $"{HostName} ({Address})";
+        }
 
         /// <summary>
         /// CallerMemberName fills in the calling property's name.

@@ -1,0 +1,11 @@
+namespace Talbevia.Interaction
+{
+    /// <summary>
+    /// Whether the console session's desktop is locked.
+    /// </summary>
+    public enum ConsoleState
+    {
+        Locked,
+        Unlocked
+    }
+}
