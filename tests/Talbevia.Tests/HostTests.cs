@@ -88,6 +88,8 @@ namespace Talbevia.Tests
 
             // Stopping the host closes its viewers and its listener.
             var second = await Viewer(endPoint, HostPassword, received).StartAsync();
+            // Its descriptor tells that the host holds the second viewer.
+            Assert.True(NetworkingTests.SpinWaitFor(() => received.OfType<HostDescriptor>().Count() == 2));
             await host.StopAsync();
             Assert.True(second.CloseCompletion.Wait(5000));
             await Assert.ThrowsAnyAsync<Exception>(() => Viewer(endPoint, HostPassword, received).StartAsync());
