@@ -15,13 +15,15 @@ using Talbevia.Contracts.DashboardStats;
 using Talbevia.Contracts.Extensions;
 using Talbevia.Core.Interop;
 using Talbevia.Networking;
+using Talbevia.Networking.WebRtc;
 using DotNetty.Transport.Channels;
 
 namespace Talbevia
 {
     /// <summary>
-    /// Views a host: connects to the remote end point, authorizes with the password, asks the host
-    /// for one media stream and has the receive engine take it into the provided window.
+    /// Views a host: connects to the remote end point (over TCP, or over WebRTC through the
+    /// signaling server), authorizes with the password, asks the host for one media stream and has
+    /// the receive engine take it into the provided window.
     /// </summary>
     public class Client : CommunicationNodeBase, IConnectionCallback, IErrorCallback
     {
@@ -77,6 +79,11 @@ namespace Talbevia
             // of its passwords opens it.
             var passwordManager = new PasswordManager(_settings.SecuritySettings.Password);
             var logger = TalbeviaLogManager.WrapLogger(Logger, nameof(NetworkNode));
+
+            if (_settings.RemoteEndPoint is WebRtcEndPoint)
+            {
+                return new WebRtcClient(new WebRtcSettings { RemoteEndPoint = _settings.RemoteEndPoint, SignalingSettings = _settings.WebRtcSignalingSettings, PasswordManager = passwordManager }, handlers, logger);
+            }
 
             return new TcpClient(new TcpSettings { RemoteEndPoint = _settings.RemoteEndPoint, PasswordManager = passwordManager }, handlers, logger);
         }
@@ -148,8 +155,21 @@ namespace Talbevia
 
             await context.WriteAndFlushAsync(new ClientDescriptor(stream));
 
-            // Over an IP end point the media goes the native way.
-            ClientConnected?.Invoke(this, new ClientConnectedEventArgs(_hostDescriptor, new[] { PipelineType.Native }));
+            ClientConnected?.Invoke(this, new ClientConnectedEventArgs(_hostDescriptor, GetSupportedPipelines(context.Channel)));
+        }
+
+        /// <summary>
+        /// WebRTC media goes only over a WebRTC (public) connection, and native media not where
+        /// that connection is relayed.
+        /// </summary>
+        private static IEnumerable<PipelineType> GetSupportedPipelines(IChannel channel)
+        {
+            if (!(channel is WebRtcChannel webRtcChannel))
+            {
+                return new[] { PipelineType.Native };
+            }
+
+            return webRtcChannel.IsRelayUsed ? new[] { PipelineType.WebRTC } : new[] { PipelineType.Native, PipelineType.WebRTC };
         }
 
         private Task OnDisplaysInfoAsync(IChannelHandlerContext context, DisplaysInfo info)
@@ -187,11 +207,22 @@ namespace Talbevia
         }
 
         /// <summary>
-        /// Media flows from the host's address (source) to this end's (target), on the ports of the
-        /// network settings (0: any).
+        /// Media flows from the host (source) to this end (target): on the WebRTC pipeline from the
+        /// host's id to a new one of this end's, else from the host's address to this end's, on the
+        /// ports of the network settings (0: any).
         /// </summary>
         private MediaStream CreateStream(IChannel channel)
         {
+            if (_settings.MediaSettings.PipelineType == PipelineType.WebRTC)
+            {
+                var useMediaPipeline = _settings.NetworkSettings.TransportProtocol == NetworkSettings.Protocol.RTCMP;
+                var host = (WebRtcEndPoint)_settings.RemoteEndPoint;
+                var videoEntry = new WebRtcMediaNetworkEntry(host, WebRtcEndPoint.CreateUnique(), useMediaPipeline);
+                var audioEntry = new WebRtcMediaNetworkEntry(host, WebRtcEndPoint.CreateUnique(), useMediaPipeline);
+
+                return new MediaStream(_settings.MediaSettings, new MediaConnectionSettings(videoEntry, audioEntry), _settings.WebRtcSignalingSettings);
+            }
+
             IPGlobal.TryGetInterNetworkAddress(channel.RemoteAddress, out var hostAddress);
             IPGlobal.TryGetInterNetworkAddress(channel.LocalAddress, out var localAddress);
 
@@ -217,7 +248,7 @@ namespace Talbevia
                 NetworkSettings.Protocol.SRT => IPMediaProtocol.SRT,
                 NetworkSettings.Protocol.SRTLL => IPMediaProtocol.SRTLL,
                 NetworkSettings.Protocol.TCP => IPMediaProtocol.TCP,
-                _ => throw new NotSupportedException($"{protocol} is not supported over an IP end point")
+                _ => throw new NotSupportedException($"{protocol} is not a protocol of the native pipeline")
             };
         }
 

@@ -96,5 +96,36 @@ namespace Talbevia.Tests
             await client.StopAsync();
             host.Dispose();
         }
+        [Fact]
+        public async Task ViewerConnectsOverWebRtcForWebRtcMedia()
+        {
+            var data = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Environment.SetEnvironmentVariable("TALBEVIA_DATA", data);
+            var signaling = new Signaling.Server(0);
+            signaling.Start();
+            var signalingSettings = new WebRtcSignalingSettings { SignalingServer = new WebRtcSignalingSettings.SignalingServerSettings { Url = signaling.Url } };
+            var host = new Host(new HostSettings { WebRtcEndPoint = new WebRtcEndPoint("host"), WebRtcSignalingSettings = signalingSettings, SecuritySettings = new HostSecuritySettings(new[] { HostPassword }) });
+            await host.StartAsync();
+
+            var client = new Client(new ClientSettings
+            {
+                RemoteEndPoint = new WebRtcEndPoint("host"),
+                WebRtcSignalingSettings = signalingSettings,
+                SecuritySettings = new ClientSecuritySettings(HostPassword),
+                MediaSettings = new MediaSettings { PipelineType = PipelineType.WebRTC }
+            });
+            var connected = Source<ClientConnectedEventArgs>();
+            client.ClientConnected += (s, e) => connected.TrySetResult(e);
+            await client.StartAsync();
+
+            // The signaling stand-in relays the connection, so native media is not offered.
+            Assert.Equal(new[] { PipelineType.WebRTC }, (await Within(connected.Task)).SupportedPipelines);
+            Assert.True(SpinWaitFor(() => ReadShared(RemoteLog(data)).Contains("Add: display 0, video [DP_RTC host -> ")));
+            Assert.Equal(new[] { IPAddress.Loopback }, await host.GetActiveConnectionsAsync());
+            await client.StopAsync();
+            await host.StopAsync();
+            host.Dispose();
+            signaling.Dispose();
+        }
     }
 }
