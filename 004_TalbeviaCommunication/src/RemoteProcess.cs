@@ -305,9 +305,13 @@ namespace Talbevia.Communication
                     await Task.Delay(1, token);
                 }
             }
-            catch (Exception exception)
+            catch (Exception exception) when (!token.IsCancellationRequested)
             {
                 Logger.Error("Remote process thread is failed. Reason: " + exception.ExtractExceptionMessages());
+            }
+            catch (OperationCanceledException)
+            {
+                // A stop cancels the waits of the loop; nothing has failed.
             }
             finally
             {
