@@ -12,6 +12,7 @@ namespace Talbevia.Infrastructure.Settings
         {
             yield return typeof(GeneralSettings);
             yield return typeof(HostSideSettings);
+            yield return typeof(ClientSideSettings);
         }
     }
 }

@@ -37,7 +37,7 @@ namespace Calnolin.Presentation.Resources
         /// </summary>
         public static void SetDefaultStyle(Type type, ResourceDescriptor descriptor)
         {
-            Application.Current.Resources[type] = GetResource<Style>(descriptor);
+            System.Windows.Application.Current.Resources[type] = GetResource<Style>(descriptor);
         }
     }
 }

@@ -26,7 +26,7 @@ namespace Calnolin.Application
         /// Reads the stored settings into Settings; with nothing stored yet, Settings keeps its defaults and they
         /// are stored.
         /// </summary>
-        public void Load()
+        public virtual void Load()
         {
             lock (_locker)
             {
@@ -42,7 +42,7 @@ namespace Calnolin.Application
             }
         }
 
-        public void Save()
+        public virtual void Save()
         {
             lock (_locker)
             {

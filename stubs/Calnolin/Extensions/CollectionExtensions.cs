@@ -1,4 +1,4 @@
-// Stand-in for the application framework (Calnolin): collection helpers.
+// Stand-in for the application framework (Calnolin): collection helpers (and the comparison of two collections).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -54,9 +54,57 @@ namespace Calnolin.Extensions
             list.ForEach(collection.Add);
         }
 
+        /// <summary>
+        /// Replaces the first item that matches with its upgrade, or adds a new item when none does.
+        /// </summary>
+        public static void AddOrUpgrade<T>(this IList<T> list, Func<T, bool> match, Func<T> add, Func<T, T> upgrade)
+        {
+            if (list == null) throw new ArgumentNullException(nameof(list));
+
+            for (var i = 0; i < list.Count; i++)
+            {
+                if (match(list[i]))
+                {
+                    list[i] = upgrade(list[i]);
+                    return;
+                }
+            }
+
+            list.Add(add());
+        }
+
+        /// <summary>
+        /// The items of the first and of the second that the other lacks.
+        /// </summary>
+        public static ItemsComparison<T> Compare<T>(this IEnumerable<T> first, IEnumerable<T> second)
+        {
+            var firstItems = first?.ToList() ?? new List<T>();
+            var secondItems = second?.ToList() ?? new List<T>();
+
+            return new ItemsComparison<T>(firstItems.Except(secondItems).ToList(), secondItems.Except(firstItems).ToList());
+        }
+
+        public static TItem MaxBy<TItem, TKey>(this IEnumerable<TItem> items, Func<TItem, TKey> key)
+        {
+            return items.OrderByDescending(key).First();
+        }
+
         public static ManagedList<T> ToManagedList<T>(this IEnumerable<T> items)
         {
             return new ManagedList<T>(items ?? Enumerable.Empty<T>());
         }
+    }
+
+    public class ItemsComparison<T>
+    {
+        public ItemsComparison(IReadOnlyList<T> presentInFirstOnly, IReadOnlyList<T> presentInSecondOnly)
+        {
+            PresentInFirstOnly = presentInFirstOnly;
+            PresentInSecondOnly = presentInSecondOnly;
+        }
+
+        public IReadOnlyList<T> PresentInFirstOnly { get; }
+
+        public IReadOnlyList<T> PresentInSecondOnly { get; }
     }
 }

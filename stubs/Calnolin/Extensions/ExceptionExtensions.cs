@@ -1,4 +1,5 @@
-// Stand-in for the application framework (Calnolin): the messages of an exception and of those it wraps.
+// Stand-in for the application framework (Calnolin): the messages of an exception and of those it wraps, and the
+// exception inside its wrappers.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,6 +14,19 @@ namespace Calnolin.Extensions
         public static string ExtractExceptionMessages(this Exception exception)
         {
             return exception == null ? null : string.Join(Environment.NewLine, Flatten(exception).Select(e => e.Message).Distinct());
+        }
+
+        /// <summary>
+        /// The exception that the wrappers (aggregates of tasks, invocations by reflection) carry inside.
+        /// </summary>
+        public static Exception GetSourceException(this Exception exception)
+        {
+            while ((exception is AggregateException || exception is System.Reflection.TargetInvocationException) && exception.InnerException != null)
+            {
+                exception = exception.InnerException;
+            }
+
+            return exception;
         }
 
         private static IEnumerable<Exception> Flatten(Exception exception)

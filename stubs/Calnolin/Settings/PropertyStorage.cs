@@ -1,11 +1,13 @@
 // Stand-in for the application framework (Calnolin): an object that keeps the values of its registered properties,
-// with defaults, coercion, validation results and change notification. (Its Dispatcher members are not here.)
+// with defaults, coercion, validation results and change notification, and the dispatcher of the thread that made it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
+using System.Threading;
+using System.Windows.Threading;
 
 namespace Calnolin
 {
@@ -17,6 +19,11 @@ namespace Calnolin
         private readonly Dictionary<string, List<ValidationResult>> _errors = new Dictionary<string, List<ValidationResult>>();
 
         public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// The dispatcher of the thread that made the object; null when that thread has none (not a UI thread).
+        /// </summary>
+        public Dispatcher Dispatcher { get; } = Dispatcher.FromThread(Thread.CurrentThread);
 
         public event EventHandler<DataErrorsChangedEventArgs> ErrorsChanged;
 

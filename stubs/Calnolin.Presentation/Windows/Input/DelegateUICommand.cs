@@ -25,7 +25,25 @@ namespace Calnolin.Windows.Input
             _canExecute = canExecute;
         }
 
-        public event EventHandler CanExecuteChanged;
+        private EventHandler _canExecuteChanged;
+
+        /// <summary>
+        /// Also raised whenever WPF asks its commands again (input, focus), so that buttons follow states
+        /// that change elsewhere.
+        /// </summary>
+        public event EventHandler CanExecuteChanged
+        {
+            add
+            {
+                _canExecuteChanged += value;
+                CommandManager.RequerySuggested += value;
+            }
+            remove
+            {
+                _canExecuteChanged -= value;
+                CommandManager.RequerySuggested -= value;
+            }
+        }
 
         public string Title { get; set; }
 
@@ -43,7 +61,7 @@ namespace Calnolin.Windows.Input
 
         public void RaiseCanExecuteChanged()
         {
-            CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+            _canExecuteChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 
