@@ -153,7 +153,7 @@ namespace Talbevia
 			shellWindow.WindowStartupLocation = WindowStartupLocation.CenterScreen;
 			shellWindow.Show();
 
-            var iconUri = new Uri("pack://application:,,/Resources/talbevia_transparent.ico", UriKind.RelativeOrAbsolute);
+            var iconUri = new Uri("pack://application:,,,/Resources/talbevia_transparent.ico", UriKind.RelativeOrAbsolute);
 		    var icoFrame = new IconBitmapDecoder(iconUri, BitmapCreateOptions.None, BitmapCacheOption.Default);
 
             shellWindow.Icon = icoFrame.Frames[0];

@@ -1,4 +1,5 @@
 using System.ComponentModel.Composition;
+using System.Linq;
 
 using Calnolin;
 using Calnolin.Application;
@@ -265,14 +266,14 @@ namespace Talbevia
 
         /// <summary>
         /// A host not in history gets a new connection whose display device comes from the local
-        /// client settings. In every case the entered password and flag override the stored ones.
+        /// client side settings. In every case the entered password and flag override the stored ones.
         /// </summary>
         private void OnConnect()
         {
             Connection connection;
             if (!HistoryProvider.TryGet(HostName, out connection))
             {
-                var settings = ((ApplicationSettingsComposite)LocalSettingsProvider.Settings).Section<ClientSideSettings>(null);
+                var settings = CommonSettingsProvider.Settings.Section<ClientSideSettings>();
 
                 connection = new Connection(HostName);
                 connection.VideoSettings.DisplayDevice = settings.VideoDecoderDevice;

@@ -1,9 +1,8 @@
 using System.ComponentModel.Composition;
 using Talbevia.Infrastructure.Settings;
 using Talbevia.Models;
+using Calnolin;
 using Calnolin.Application;
-using Calnolin.Collections;
-using Calnolin.Parameters;
 using Calnolin.Validation;
 using Property = Calnolin.Property;
 

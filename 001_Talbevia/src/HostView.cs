@@ -43,7 +43,7 @@ namespace Talbevia
     [PartCreationPolicy(CreationPolicy.NonShared)]
     public class HostViewModel : SettingsObserverViewModel
     {
-        public class Converters : UnifiedConverter<ObjectConverter>
+        public class Converters : UnifiedConverter<Converters>
         {
             public static AtomConverter HostNotFailed
             {
@@ -251,7 +251,7 @@ namespace Talbevia
                         var webRtcSignalingSettings = Mapper.Map<Contracts.WebRtcSignalingSettings>(newGeneralSettings);
                         var identifierManager = new WebRtcIdentifierManager(webRtcSignalingSettings.SignalingServer);
 
-                        await identifierManager.RegisterAsync(newHostSettings.PublicHostEndPoint);
+                        newHostSettings.PublicHostEndPoint = await identifierManager.RegisterAsync(newHostSettings.PublicHostEndPoint);
                         needToRestartHost = newHostSettings.PublicHostEnabled;
                     }
                     catch (Exception exception)
@@ -271,12 +271,12 @@ namespace Talbevia
                 var reallyToRestart = false;
 
                 // While the service owns the host, nothing is restarted from here. The restart is
-                // offered only when the host is idle, and a host in any other state is left alone.
+                // offered only when the host is started, and a host in any other state is left alone.
                 if (HostingProvider.IsServiceRunning)
                 {
                     RiseNotification("Host", "Service is running. The new settings will be applied after service restart");
                 }
-                else if (HostingProvider.HostState == HostState.Idle)
+                else if (HostingProvider.HostState == HostState.Started)
                 {
                     reallyToRestart = RiseStopConfirmation("Restart host to apply new settings?");
                 }
@@ -344,7 +344,7 @@ namespace Talbevia
 
         /// <summary>
         /// Does nothing while the service is running. Otherwise Start is called unless the host is
-        /// already Idle, and Stop is called unless it is already Stopped, so repeated calls with
+        /// already Started, and Stop is called unless it is already Stopped, so repeated calls with
         /// the same value are harmless.
         /// </summary>
         private async Task SyncHostStateAsync(bool enabled)
@@ -360,7 +360,7 @@ namespace Talbevia
             {
                 if (enabled)
                 {
-                    if (HostingProvider.HostState != HostState.Idle)
+                    if (HostingProvider.HostState != HostState.Started)
                     {
                         await HostingProvider.StartHostAsync();
                     }
@@ -457,7 +457,7 @@ namespace Talbevia
 
             // If host is not enabled and not running ask to confirm this operation
             // because this will stop all session if any is going.
-            if (!value && !hostProvider.IsServiceRunning && hostProvider.HostState == HostState.Idle)
+            if (!value && !hostProvider.IsServiceRunning && hostProvider.HostState == HostState.Started)
             {
                 return !owner.RiseStopConfirmation("Do you really want to stop host?");
             }

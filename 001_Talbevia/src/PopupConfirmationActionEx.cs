@@ -20,6 +20,8 @@ namespace Talbevia
             }
 
             Resources.Dialogs.Confirm(context, Window.GetWindow(AssociatedObject));
+
+            args.Callback?.Invoke();
         }
     }
 }

@@ -19,6 +19,8 @@ namespace Talbevia
             }
 
             Resources.Dialogs.Alert(args.Context, Window.GetWindow(AssociatedObject));
+
+            args.Callback?.Invoke();
         }
     }
 }

@@ -211,13 +211,15 @@ namespace Talbevia
         }
 
         /// <summary>
-        /// The host is disposed when unloaded, so a later Load builds a fresh panel.
+        /// The panel is disposed when unloaded, so a later Load builds a fresh one; the host itself
+        /// stays usable.
         /// </summary>
         private void OnUnloaded(object sender, RoutedEventArgs routedEventArgs)
         {
-            Dispose();
+            var panel = Child;
 
             Child = null;
+            panel?.Dispose();
         }
 
         /// <summary>

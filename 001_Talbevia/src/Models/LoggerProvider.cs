@@ -6,7 +6,7 @@ namespace Talbevia.Models
     using Calnolin.Logging;
     using Calnolin.Logging.Extensions;
     using Infrastructure.Common;
-    using Interop;
+    using Talbevia.Interop;
     using Microsoft.Practices.Prism.Logging;
     using NLog;
     using NLog.Targets;
@@ -25,7 +25,7 @@ namespace Talbevia.Models
             // debugger.
             var isDebugMode = CompositionApplication.IsDebugMode(commandLineArgs);
             // Every target records from Trace upward; filtering happens only in Log below.
-            var minimumLogLevel = LogLevel.Trace;
+            var minimumLogLevel = NLog.LogLevel.Trace;
             LoggerFactory.Setup(logConfiguration =>
             {
                 // write early log messages in debugger if attached

@@ -19,9 +19,10 @@ namespace Talbevia.Models
     using Infrastructure;
     using Infrastructure.Common;
     using Infrastructure.Settings;
+    using JetBrains.Annotations;
     using MaterialDesignThemes.Wpf;
     using Microsoft.Practices.Prism.PubSubEvents;
-    using Microsoft.Practices.ServiceLocation;
+    using CommonServiceLocator;
 
     /// <summary>
     /// Shared MEF part, so every importer gets the same tray icon, client list and command list.

@@ -4,8 +4,7 @@ using Calnolin.Presentation;
 namespace Talbevia.Resources
 {
     /// <summary>
-    /// Descriptors for dialog styles whose dictionary lives in the Convert.Common.Presentation
-    /// assembly.
+    /// Descriptors for the dialog styles of Resources.xaml.
     /// </summary>
     public class Resources : ResourceStorage<Resources>
     {
@@ -30,10 +29,6 @@ namespace Talbevia.Resources
         {
         }
 
-        /// <summary>
-        /// Unlike the other dictionaries, this one resolves from Convert.Common.Presentation, so
-        /// that assembly must be loadable at runtime.
-        /// </summary>
-        private static readonly Uri DefaultResourceDictionarySource = new Uri("/Convert.Common.Presentation;component/Resources/Resources.xaml", UriKind.RelativeOrAbsolute);
+        private static readonly Uri DefaultResourceDictionarySource = new Uri("/Talbevia;component/Resources/Resources.xaml", UriKind.RelativeOrAbsolute);
     }
 }

@@ -69,9 +69,32 @@ namespace Calnolin.Common
                 types = e.Types.Where(t => t != null).ToArray();
             }
 
-            foreach (var type in types.Where(t => !t.IsAbstract && typeof(AssemblyInitializer).IsAssignableFrom(t)))
+            foreach (var type in types.Where(IsInitializer))
             {
-                ((AssemblyInitializer)Activator.CreateInstance(type, true)).Initialize();
+                try
+                {
+                    ((AssemblyInitializer)Activator.CreateInstance(type, true)).Initialize();
+                }
+                catch (TypeLoadException)
+                {
+                    // Under Mono the types of a WPF assembly whose WPF base is missing come back from
+                    // GetTypes unusable; an initializer that looks at them registers nothing.
+                }
+            }
+        }
+
+        /// <summary>
+        /// A type whose base cannot be loaded (a WPF type where WPF is missing) is no initializer.
+        /// </summary>
+        private static bool IsInitializer(Type type)
+        {
+            try
+            {
+                return !type.IsAbstract && typeof(AssemblyInitializer).IsAssignableFrom(type);
+            }
+            catch (TypeLoadException)
+            {
+                return false;
             }
         }
     }

@@ -1,0 +1,8 @@
+namespace Talbevia.Models
+{
+    public enum ColorTheme
+    {
+        Dark,
+        Light
+    }
+}
