@@ -89,5 +89,55 @@ namespace Talbevia.Tests
             Assert.Equal(Password.Empty, unsaved.Password);
             Assert.False(history.TryGet("removed", out _));
         }
+
+        [Fact]
+        public async Task AppHostsWhileTheServiceDoesNotAndListsTheViewer()
+        {
+            var container = Compose(out var port, typeof(HostingProvider), typeof(DesktopHostController));
+            var provider = container.GetExportedValue<HostingProvider>();
+            var changes = new ConcurrentQueue<string>();
+            provider.PropertyChanged += (s, e) => changes.Enqueue(e.PropertyName);
+            Assert.False(provider.IsServiceRunning);
+            Assert.Equal(HostState.Stopped, provider.HostState);
+
+            await provider.StartHostAsync();
+            Assert.True(SpinWaitFor(() => provider.HostState == HostState.Started && provider.HostEndPoints.Any()));
+            Assert.Equal(port, ((IPEndPoint)provider.HostEndPoints.Single()).Port);
+
+            var viewer = new Client(new ClientSettings { RemoteEndPoint = new IPEndPoint(IPAddress.Loopback, port), SecuritySettings = new ClientSecuritySettings(Configured) });
+            await viewer.StartAsync();
+            Assert.True(SpinWaitFor(() => provider.HostClients.Any()));
+            Assert.Equal(IPAddress.Loopback, provider.HostClients.Single().Address);
+            Assert.Contains(nameof(HostingProvider.HostClients), changes);
+
+            await viewer.StopAsync();
+            await provider.StopHostAsync();
+            Assert.Equal(HostState.Stopped, provider.HostState);
+            container.Dispose();
+        }
+
+        [Fact]
+        public async Task PropagatorsSettingsReachTheHost()
+        {
+            var container = Compose(out var port, typeof(ConnectionPropagator), typeof(ConnectionsHistoryProvider), typeof(LocalSettingsProvider), typeof(DashboardStatsProvider));
+            var host = new Host(new HostSettings { TcpEndPoint = new IPEndPoint(IPAddress.Loopback, port), SecuritySettings = new HostSecuritySettings(new[] { HostTests.HostPassword }) });
+            await host.StartAsync();
+            var propagator = container.GetExportedValue<ConnectionPropagator>();
+
+            var viewer = new Client(propagator.CreateClientSettings(new Connection("127.0.0.1") { Password = HostTests.HostPassword }, null));
+            var connected = Source<ClientConnectedEventArgs>();
+            viewer.ClientConnected += (s, e) => connected.TrySetResult(e);
+            await viewer.StartAsync();
+            await Within(connected.Task);
+            Assert.Equal(new[] { IPAddress.Loopback }, await host.GetActiveConnectionsAsync());
+
+            // A public host is named by its WebRTC id.
+            Assert.Equal(new WebRtcEndPoint("id"), propagator.CreateClientSettings(new Connection("id" + Constants.HostNameConstants.PublicPostfix), null).RemoteEndPoint);
+
+            await viewer.StopAsync();
+            await host.StopAsync();
+            host.Dispose();
+            container.Dispose();
+        }
     }
 }
