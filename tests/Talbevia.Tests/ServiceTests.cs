@@ -118,7 +118,7 @@ namespace Talbevia.Tests
             occupied.Start();
             var service = StartService();
             State(s => s.HostState == HostState.Broken);
-            Assert.Contains("Host is failed and automatic recovery will be attempted.", Log());
+            Assert.True(NetworkingTests.SpinWaitFor(() => Log().Contains("Host is failed and automatic recovery will be attempted.")));
             occupied.Stop();
             State(s => s.HostState == HostState.Started);
             service.StandardInput.Close();
