@@ -1,27 +1,20 @@
 namespace Talbevia.Models
 {
     using System.ComponentModel.Composition;
-    using AggregatorEvents;
+    using Infrastructure.Settings;
     using Microsoft.Practices.Prism.PubSubEvents;
 
     /// <summary>
-    /// Tells the app (the event aggregator) when the machine's settings are loaded and saved.
-    /// Settings loaded before it was made are told at once.
+    /// Tells the app when the machine's settings are loaded and saved.
     /// </summary>
     [Export]
     [PartCreationPolicy(CreationPolicy.Shared)]
-    public class CommonSettingsChangedProvider
+    public class CommonSettingsChangedProvider : SettingsChangedProvider<CommonSettings>
     {
         [ImportingConstructor]
         public CommonSettingsChangedProvider(CommonSettingsProvider provider, IEventAggregator eventAggregator)
+            : base(provider, eventAggregator)
         {
-            provider.Loaded += (sender, args) => eventAggregator.GetEvent<SettingsLoadedEvent>().Publish(provider.Settings);
-            provider.Saved += (sender, args) => eventAggregator.GetEvent<SettingsSavedEvent>().Publish(provider.Settings);
-
-            if (provider.IsSettingsLoaded)
-            {
-                eventAggregator.GetEvent<SettingsLoadedEvent>().Publish(provider.Settings);
-            }
         }
     }
 }

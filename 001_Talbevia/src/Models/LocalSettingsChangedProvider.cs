@@ -1,27 +1,19 @@
 namespace Talbevia.Models
 {
     using System.ComponentModel.Composition;
-    using AggregatorEvents;
     using Microsoft.Practices.Prism.PubSubEvents;
 
     /// <summary>
-    /// Tells the app (the event aggregator) when the user's settings are loaded and saved.
-    /// Settings loaded before it was made are told at once.
+    /// Tells the app when the user's settings are loaded and saved.
     /// </summary>
     [Export]
     [PartCreationPolicy(CreationPolicy.Shared)]
-    public class LocalSettingsChangedProvider
+    public class LocalSettingsChangedProvider : SettingsChangedProvider<LocalSettings>
     {
         [ImportingConstructor]
         public LocalSettingsChangedProvider(LocalSettingsProvider provider, IEventAggregator eventAggregator)
+            : base(provider, eventAggregator)
         {
-            provider.Loaded += (sender, args) => eventAggregator.GetEvent<SettingsLoadedEvent>().Publish(provider.Settings);
-            provider.Saved += (sender, args) => eventAggregator.GetEvent<SettingsSavedEvent>().Publish(provider.Settings);
-
-            if (provider.IsSettingsLoaded)
-            {
-                eventAggregator.GetEvent<SettingsLoadedEvent>().Publish(provider.Settings);
-            }
         }
     }
 }
