@@ -14,16 +14,7 @@ namespace LicenseManagerInterop
     {
         public LicenseManager(string product, ushort majorVersion, ushort minorVersion)
         {
-            Product = product;
-            MajorVersion = majorVersion;
-            MinorVersion = minorVersion;
         }
-
-        public string Product { get; }
-
-        public ushort MajorVersion { get; }
-
-        public ushort MinorVersion { get; }
 
         public LicenseErrors QueryLicense(Guid key) => LicenseErrors.NoLicense;
 

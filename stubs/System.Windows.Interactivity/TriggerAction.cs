@@ -12,11 +12,6 @@ namespace System.Windows.Interactivity
             AssociatedObject = associatedObject;
         }
 
-        public void Detach()
-        {
-            AssociatedObject = null;
-        }
-
         /// <summary>
         /// Runs the action; a trigger calls it with the argument of what set it off.
         /// </summary>

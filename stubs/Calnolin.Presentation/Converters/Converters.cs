@@ -60,13 +60,6 @@ namespace Calnolin.Presentation.Converters
         }
     }
 
-    /// <summary>
-    /// The framework's own converters of plain objects.
-    /// </summary>
-    public class ObjectConverter : UnifiedConverter<ObjectConverter>
-    {
-    }
-
     public class DelegateValueConverter : IValueConverter
     {
         private readonly Func<object, Type, object, CultureInfo, object> _convert;

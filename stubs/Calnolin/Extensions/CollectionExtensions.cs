@@ -74,14 +74,14 @@ namespace Calnolin.Extensions
         }
 
         /// <summary>
-        /// The items of the first and of the second that the other lacks.
+        /// The items of the second that the first lacks.
         /// </summary>
         public static ItemsComparison<T> Compare<T>(this IEnumerable<T> first, IEnumerable<T> second)
         {
             var firstItems = first?.ToList() ?? new List<T>();
             var secondItems = second?.ToList() ?? new List<T>();
 
-            return new ItemsComparison<T>(firstItems.Except(secondItems).ToList(), secondItems.Except(firstItems).ToList());
+            return new ItemsComparison<T>(secondItems.Except(firstItems).ToList());
         }
 
         public static TItem MaxBy<TItem, TKey>(this IEnumerable<TItem> items, Func<TItem, TKey> key)
@@ -97,13 +97,10 @@ namespace Calnolin.Extensions
 
     public class ItemsComparison<T>
     {
-        public ItemsComparison(IReadOnlyList<T> presentInFirstOnly, IReadOnlyList<T> presentInSecondOnly)
+        public ItemsComparison(IReadOnlyList<T> presentInSecondOnly)
         {
-            PresentInFirstOnly = presentInFirstOnly;
             PresentInSecondOnly = presentInSecondOnly;
         }
-
-        public IReadOnlyList<T> PresentInFirstOnly { get; }
 
         public IReadOnlyList<T> PresentInSecondOnly { get; }
     }

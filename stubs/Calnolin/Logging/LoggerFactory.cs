@@ -35,16 +35,11 @@ namespace Calnolin.Logging
         /// </summary>
         public string OutputDirectory { get; set; }
 
-        /// <summary>
-        /// The log file's name without extension; the entry assembly's name when not given.
-        /// </summary>
-        public string FileName { get; set; }
-
         public FileArchivePeriod ArchiveEvery { get; set; } = FileArchivePeriod.None;
 
         internal string GetFilePath()
         {
-            var name = FileName ?? (Assembly.GetEntryAssembly() ?? typeof(FileConfiguration).Assembly).GetName().Name;
+            var name = (Assembly.GetEntryAssembly() ?? typeof(FileConfiguration).Assembly).GetName().Name;
 
             return Path.Combine(OutputDirectory ?? AppDomain.CurrentDomain.BaseDirectory, name + ".log");
         }
