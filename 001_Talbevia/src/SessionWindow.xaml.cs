@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
+using Talbevia.Common.Security;
 using Talbevia.Core.Interop;
 using Talbevia.Infrastructure.Settings;
 using Talbevia.Models;
@@ -19,6 +20,7 @@ namespace Talbevia
         private readonly ConnectionPropagator _propagator;
         private readonly string _hostName;
         private Client _client;
+        private Password _password;
 
         public SessionWindow(ConnectionPropagator propagator, Connection connection)
         {
@@ -36,7 +38,8 @@ namespace Talbevia
                 await StopAsync();
             };
 
-            Start(connection);
+            // A failure is told in a popup owned by this window, which it can own once shown.
+            Loaded += delegate { Start(connection); };
         }
 
         IDisplayWindow IWindowProvider.Window => Terminal;
@@ -45,6 +48,7 @@ namespace Talbevia
         {
             try
             {
+                _password = connection.Password;
                 _client = new Client(_propagator.CreateClientSettings(connection, this));
                 _client.Failed += OnFailed;
                 _propagator.DashboardStatsProvider.RegisterClient(_client);
@@ -83,7 +87,8 @@ namespace Talbevia
         }
 
         /// <summary>
-        /// A connection to this host that is to restart the session.
+        /// A connection to this host that is to restart the session; one that carries no password
+        /// (not saved in the history) keeps the session's.
         /// </summary>
         private async void OnConnectionPropagated(object sender, ConnectionPropagatedEventsArgs args)
         {
@@ -94,6 +99,11 @@ namespace Talbevia
 
             args.Handled = true;
             BringToFront();
+
+            if (string.IsNullOrEmpty(args.Connection.Password.Hash))
+            {
+                args.Connection.Password = _password;
+            }
 
             await StopAsync();
             Start(args.Connection);

@@ -40,13 +40,27 @@ namespace Talbevia
 
         private void OnSettingsClick(object sender, RoutedEventArgs e)
         {
-            new Window
+            var view = ServiceLocator.Current.GetInstance<ConfigurationView>();
+            var window = new Window
             {
                 Owner = this,
                 Title = "Settings",
                 Style = ResourceHelper.GetResource<Style>(Talbevia.Resources.Resources.ConfigurationDialogStyle),
-                Content = ServiceLocator.Current.GetInstance<ConfigurationView>()
-            }.ShowDialog();
+                Content = view
+            };
+
+            // The window's own close button goes through the dialog's Close: unsaved settings are
+            // discarded once confirmed, or the window stays open. It closes the window itself, so
+            // it runs after this closing has been cancelled.
+            window.Closing += (s, args) =>
+            {
+                if (view.ViewModel.DiscardCommand.CanExecute())
+                {
+                    args.Cancel = true;
+                    Dispatcher.BeginInvoke(new System.Action(() => view.ViewModel.CloseCommand.Execute(view)));
+                }
+            };
+            window.ShowDialog();
         }
     }
 }

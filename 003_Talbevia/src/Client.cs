@@ -263,7 +263,7 @@ namespace Talbevia
                     stats = (DashboardStats)DashboardSerializer.Deserialize(reader);
                 }
 
-                stats.MachineName = Environment.MachineName;
+                stats.MachineName = _settings.RemoteEndPoint is WebRtcEndPoint webRtcEndPoint ? webRtcEndPoint.Id : ((IPEndPoint)_settings.RemoteEndPoint).Address.ToString();
                 stats.Type = DashboardStatsType.Client;
 
                 DashboardUpdated?.Invoke(this, new DashboardUpdatedEventArgs(stats));

@@ -78,7 +78,8 @@ namespace Talbevia
 
             foreach (var node in ((NetworkNodeAggregator)NetworkNode).Nodes)
             {
-                endPoints.Add((await node.GetChannel()).LocalAddress);
+                var endPoint = (await node.GetChannel()).LocalAddress;
+                endPoints.Add(endPoint is IPEndPoint ipEndPoint && (ipEndPoint.Address.Equals(IPAddress.Any) || ipEndPoint.Address.Equals(IPAddress.IPv6Any)) ? new DnsEndPoint(Dns.GetHostName(), ipEndPoint.Port) : endPoint);
             }
 
             return endPoints;

@@ -71,7 +71,8 @@ namespace Talbevia.Networking
         /// <summary>
         /// IP addresses travel as their bytes and scope: the runtime's read-only instances
         /// (IPAddress.Any, Loopback, ...) cannot be serialized as they are, and an address's cached
-        /// text would otherwise change the size of what is sent.
+        /// text would otherwise change the size of what is sent. DNS end points, which are not
+        /// serializable, travel as their host name and port.
         /// </summary>
         private static BinaryFormatter CreateFormatter()
         {
@@ -89,11 +90,19 @@ namespace Talbevia.Networking
             public ISerializationSurrogate GetSurrogate(Type type, StreamingContext context, out ISurrogateSelector selector)
             {
                 selector = this;
-                return typeof(IPAddress).IsAssignableFrom(type) ? this : null;
+                return typeof(IPAddress).IsAssignableFrom(type) || type == typeof(DnsEndPoint) ? this : null;
             }
 
             public void GetObjectData(object obj, SerializationInfo info, StreamingContext context)
             {
+                if (obj is DnsEndPoint endPoint)
+                {
+                    info.SetType(typeof(SerializedDnsEndPoint));
+                    info.AddValue(nameof(SerializedDnsEndPoint.Host), endPoint.Host);
+                    info.AddValue(nameof(SerializedDnsEndPoint.Port), endPoint.Port);
+                    return;
+                }
+
                 var address = (IPAddress)obj;
                 info.SetType(typeof(SerializedAddress));
                 info.AddValue(nameof(SerializedAddress.Bytes), address.GetAddressBytes());
@@ -115,6 +124,18 @@ namespace Talbevia.Networking
             public object GetRealObject(StreamingContext context)
             {
                 return Bytes.Length == 4 ? new IPAddress(Bytes) : new IPAddress(Bytes, ScopeId);
+            }
+        }
+
+        [Serializable]
+        private class SerializedDnsEndPoint : IObjectReference
+        {
+            public string Host;
+            public int Port;
+
+            public object GetRealObject(StreamingContext context)
+            {
+                return new DnsEndPoint(Host, Port);
             }
         }
     }

@@ -48,6 +48,7 @@ namespace Talbevia.Tests
             // The statistics are the receive engine's, read from its XML.
             var stats = (await Within(dashboard.Task)).Stats.Single();
             Assert.Equal(DashboardStatsType.Client, stats.Type);
+            Assert.Equal(endPoint.Address.ToString(), stats.MachineName);
             var values = stats.Groups.Single().Values.OfType<StringValue>().ToDictionary(v => v.Name, v => v.Value);
             Assert.Equal("DP_SRTLL 127.0.0.1:0 -> 127.0.0.1:0", values["Video"]);
             Assert.Equal("Started", values["State"]);

@@ -102,7 +102,7 @@ namespace Talbevia.Tests
 
             await provider.StartHostAsync();
             Assert.True(SpinWaitFor(() => provider.HostState == HostState.Started && provider.HostEndPoints.Any()));
-            Assert.Equal(port, ((IPEndPoint)provider.HostEndPoints.Single()).Port);
+            Assert.Equal(new DnsEndPoint(Dns.GetHostName(), port), provider.HostEndPoints.Single());
 
             var viewer = new Client(new ClientSettings { RemoteEndPoint = new IPEndPoint(IPAddress.Loopback, port), SecuritySettings = new ClientSecuritySettings(Configured) });
             await viewer.StartAsync();

@@ -90,7 +90,7 @@ namespace Talbevia.Tests
             var port = NewDataFolder();
             var service = StartService();
             var state = State(s => s.HostState == HostState.Started && s.HostEndPoints.Any());
-            Assert.Equal(port, ((IPEndPoint)state.HostEndPoints.Single()).Port);
+            Assert.Equal(new DnsEndPoint(Dns.GetHostName(), port), state.HostEndPoints.Single());
 
             var second = StartService();
             second.StandardInput.Close();

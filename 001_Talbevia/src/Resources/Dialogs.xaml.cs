@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Documents;
 using Calnolin.Presentation;
 using Calnolin.Presentation.Resources;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
@@ -86,8 +88,8 @@ namespace Talbevia.Resources
         }
 
         /// <summary>
-        /// Plain strings get the text data template. Any other content, including null, is shown
-        /// unchanged.
+        /// Plain strings get the text data template, and a list of inlines (a message with a link)
+        /// is shown as text with them. Any other content, including null, is shown unchanged.
         /// </summary>
         private static object WrapContent(object content)
         {
@@ -98,6 +100,13 @@ namespace Talbevia.Resources
                     Content = content,
                     ContentTemplate = ResourceHelper.GetResource<DataTemplate>(TextContentDataTemplate)
                 };
+            }
+
+            if (content is IEnumerable<Inline> inlines)
+            {
+                var text = new TextBlock { TextWrapping = TextWrapping.Wrap };
+                text.Inlines.AddRange(inlines);
+                return text;
             }
 
             return content;
