@@ -1,12 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.Windows.Forms;
-using CommandLine;
-using Talbevia.Common;
-using Talbevia.Common.Logging;
 using Talbevia.Communication;
-using Calnolin.Logging;
-using Calnolin.Logging.Extensions;
 
 namespace Talbevia.Notifier
 {
@@ -19,24 +13,11 @@ namespace Talbevia.Notifier
         [STAThread]
         public static int Main(string[] args)
         {
-            if (!(Parser.Default.ParseArguments<RemoteProcessOptions>(args) is Parsed<RemoteProcessOptions> parsed))
+            var options = RemoteProcessOptions.Setup(args, "Talbevia.Notifier");
+            if (options == null)
             {
                 return 1;
             }
-
-            var options = parsed.Value;
-
-            if (options.Debug)
-            {
-                Debugger.Launch();
-            }
-
-            LoggerFactory.Setup(configuration => configuration.ToFile(new FileConfiguration
-            {
-                OutputDirectory = SettingsHelper.GetSettingsFolder(Environment.SpecialFolder.CommonApplicationData),
-                MinimumLogLevel = NLog.LogLevel.FromOrdinal((int)options.Verbosity)
-            }));
-            TalbeviaLogManager.SetLoggerFromNLog("Talbevia.Notifier");
 
             using (var window = new ClientsWindow())
             {

@@ -1,12 +1,5 @@
-using System;
-using System.Diagnostics;
 using System.Threading;
-using CommandLine;
-using Talbevia.Common;
-using Talbevia.Common.Logging;
 using Talbevia.Communication;
-using Calnolin.Logging;
-using Calnolin.Logging.Extensions;
 
 namespace Talbevia.Remote
 {
@@ -18,19 +11,11 @@ namespace Talbevia.Remote
     {
         public static int Main(string[] args)
         {
-            if (!(Parser.Default.ParseArguments<RemoteProcessOptions>(args) is Parsed<RemoteProcessOptions> parsed))
+            var options = RemoteProcessOptions.Setup(args, "Talbevia.Remote");
+            if (options == null)
             {
                 return 1;
             }
-
-            var options = parsed.Value;
-
-            if (options.Debug)
-            {
-                Debugger.Launch();
-            }
-
-            SetupLogging(options);
 
             var exit = new ManualResetEventSlim();
             var client = new GrabEngineClient(options.Port);
@@ -41,20 +26,6 @@ namespace Talbevia.Remote
             client.StopAsync().Wait();
 
             return 0;
-        }
-
-        /// <summary>
-        /// Logs to Talbevia.Remote.log in the machine's settings folder, as the service does.
-        /// </summary>
-        private static void SetupLogging(RemoteProcessOptions options)
-        {
-            LoggerFactory.Setup(configuration => configuration.ToFile(new FileConfiguration
-            {
-                OutputDirectory = SettingsHelper.GetSettingsFolder(Environment.SpecialFolder.CommonApplicationData),
-                MinimumLogLevel = NLog.LogLevel.FromOrdinal((int)options.Verbosity)
-            }));
-
-            TalbeviaLogManager.SetLoggerFromNLog("Talbevia.Remote");
         }
     }
 }
