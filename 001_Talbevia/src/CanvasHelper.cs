@@ -252,20 +252,20 @@ namespace Talbevia
 				var elementAnchorMatrix = _elementAnchorMatrix ?? GetAnchorMatrix(position, ContainerSize);
 
 				// Use relative offset depends on anchor
-				// X and Y values can be: -1, 0, 1, where
-				// -1 - Left or Top anchor
-				// 0 - none of anchor
+				// X and Y values can be: 0, 0.5, 1, where
+				// 0 - Left or Top anchor
+				// 0.5 - centre (both opposite anchors)
 				// 1 - Right or Bottom anchor respectively
 				if (elementAnchorMatrix.M11 != 0)
 				{
-					// Keeps the far edge fixed: X 800 with width 100 growing to 120 moves X to
-					// 780, so the right edge stays at 900.
-					position.X -= e.NewSize.Width - e.PreviousSize.Width;
+					// Keeps the anchored point fixed: X 800 with width 100 growing to 120 moves X
+					// to 780, so the right edge stays at 900; a centred element moves by half.
+					position.X -= (e.NewSize.Width - e.PreviousSize.Width) * elementAnchorMatrix.M11;
 				}
 
 				if (elementAnchorMatrix.M22 != 0)
 				{
-					position.Y -= e.NewSize.Height - e.PreviousSize.Height;
+					position.Y -= (e.NewSize.Height - e.PreviousSize.Height) * elementAnchorMatrix.M22;
 				}
 
 				SetPosition(position);

@@ -49,8 +49,8 @@ namespace Talbevia
 
 
         /// <summary>
-        /// The wrapper list is also built once and shared by default, so IsEnabled and tooltip
-        /// flags set by one editor show in every editor that uses the default.
+        /// Each editor sets a wrapper list of its own in its constructor, as it sets the wrappers'
+        /// IsEnabled and tooltip flags from its own SupportedPipelines.
         /// </summary>
         public static readonly DependencyProperty PipelineTypesProperty =
             DependencyProperty.Register( "PipelineTypes", typeof(ObservableCollection<PipelineTypeWrapper>), typeof(ConnectionMediaSettingsEditor), 
@@ -258,6 +258,7 @@ namespace Talbevia
         /// </summary>
         public ConnectionMediaSettingsEditor() 
         {
+            PipelineTypes = new ObservableCollection<PipelineTypeWrapper>(GetPipelineTypes());
             Loaded += ( sender, args ) => { UpdateSupportedPipelines(); };            
         }
 

@@ -89,7 +89,7 @@ namespace Talbevia.Communication
 
         /// <summary>
         /// Async void: callers cannot await disposal, and any failure in stop, free or OnDispose is
-        /// swallowed so "Disposed" is always logged.
+        /// swallowed so "Disposed" is always logged. A failed stop still frees what the node holds.
         /// </summary>
         public virtual async void Dispose()
         {
@@ -97,11 +97,16 @@ namespace Talbevia.Communication
 
             try
             {
-                await StopAsync();
+                try
+                {
+                    await StopAsync();
+                }
+                finally
+                {
+                    NetworkNode.Free();
 
-                NetworkNode.Free();
-
-                OnDispose();
+                    OnDispose();
+                }
             }
             catch
             {

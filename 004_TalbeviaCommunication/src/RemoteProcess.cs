@@ -296,7 +296,17 @@ namespace Talbevia.Communication
                             // loop for long.
                             while (_dataQueue.TryTake(out item, 10, token))
                             {
-                                await ProcessChannel.WriteAndFlushAsync(item);
+                                try
+                                {
+                                    await ProcessChannel.WriteAndFlushAsync(item);
+                                }
+                                catch (Exception exception) when (!token.IsCancellationRequested)
+                                {
+                                    // The helper has gone while it was written to: the loop goes on
+                                    // and starts a new one, which its owner brings up to date.
+                                    Logger.Warn("Unable to send data to remote process. Reason: " + exception.ExtractExceptionMessages());
+                                    break;
+                                }
                             }
                         }
                     }

@@ -60,9 +60,10 @@ namespace Talbevia.Infrastructure
         {
             get
             {
+                // A copy: the loop goes on changing the list while callers read it.
                 lock (_locker)
                 {
-                    return _clients;
+                    return _clients.ToList();
                 }
             }
             private set
@@ -92,7 +93,7 @@ namespace Talbevia.Infrastructure
             {
                 lock (_locker)
                 {
-                    return _endPoints;
+                    return _endPoints.ToList();
                 }
             }
             private set
@@ -370,6 +371,13 @@ namespace Talbevia.Infrastructure
             }
             catch (Exception e)
             {
+                // The host that could not start is let go, handlers and all, so that the retries
+                // don't pile up hosts.
+                host.Failed -= OnHostFailed;
+                host.ClientConnected -= OnClientConnected;
+                host.ClientDisconnected -= OnClientDisconnected;
+                host.Free();
+
                 // Wrapping marks any start failure as recoverable, which leads to Broken and
                 // periodic retries instead of Failed.
                 throw new HostBrokenException(e);

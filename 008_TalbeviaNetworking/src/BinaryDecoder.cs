@@ -20,9 +20,15 @@ namespace Talbevia.Networking
             }
             catch
             {
+                // A value cut short waits for the rest of its bytes; one that fails with bytes
+                // left over is malformed, and the pipeline is told.
                 if(input.ReadableBytes == 0)
                 {
                     input.SetReaderIndex(index);
+                }
+                else
+                {
+                    throw;
                 }
             }
         }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -72,11 +73,42 @@ namespace Talbevia.Networking
         /// IP addresses travel as their bytes and scope: the runtime's read-only instances
         /// (IPAddress.Any, Loopback, ...) cannot be serialized as they are, and an address's cached
         /// text would otherwise change the size of what is sent. DNS end points, which are not
-        /// serializable, travel as their host name and port.
+        /// serializable, travel as their host name and port. What is read back may hold only the
+        /// types that messages are made of (MessageTypeBinder), as the bytes come from the network.
         /// </summary>
         private static BinaryFormatter CreateFormatter()
         {
-            return new BinaryFormatter { SurrogateSelector = new AddressSurrogateSelector() };
+            return new BinaryFormatter { SurrogateSelector = new AddressSurrogateSelector(), Binder = new MessageTypeBinder() };
+        }
+
+        /// <summary>
+        /// Lets in this product's own types, exceptions, and the framework's values and generic
+        /// collections of them; any other type is refused before an object of it is made.
+        /// </summary>
+        private class MessageTypeBinder : SerializationBinder
+        {
+            private static readonly Type[] FrameworkTypes =
+            {
+                typeof(string), typeof(decimal), typeof(DateTime), typeof(TimeSpan), typeof(Guid), typeof(Version),
+                typeof(Nullable<>), typeof(EndPoint), typeof(IPEndPoint), typeof(Exception).Assembly.GetType("System.Collections.ListDictionaryInternal")
+            };
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName, false);
+                if (type == null || !IsAllowed(type)) throw new SerializationException($"Type '{typeName}' is not allowed in a message");
+
+                return type;
+            }
+
+            private static bool IsAllowed(Type type)
+            {
+                if (type.IsArray) return IsAllowed(type.GetElementType());
+                if (type.IsGenericType && !type.IsGenericTypeDefinition) return IsAllowed(type.GetGenericTypeDefinition()) && type.GetGenericArguments().All(IsAllowed);
+
+                return type.IsPrimitive || type.IsEnum || typeof(Exception).IsAssignableFrom(type) || FrameworkTypes.Contains(type)
+                    || type.Namespace == "System.Collections.Generic" || type.Assembly.GetName().Name.StartsWith("Talbevia");
+            }
         }
 
         private class AddressSurrogateSelector : ISurrogateSelector, ISerializationSurrogate

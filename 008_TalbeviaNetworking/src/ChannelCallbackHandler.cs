@@ -23,14 +23,31 @@ namespace Talbevia.Networking
 
         public override Task BindAsync(IChannelHandlerContext context, EndPoint localAddress)
         {
-            _channelSource.TrySetResult(context.Channel);
-            return base.BindAsync(context, localAddress);
+            return ReportAsync(base.BindAsync(context, localAddress), context.Channel);
         }
 
         public override Task ConnectAsync(IChannelHandlerContext context, EndPoint remoteAddress, EndPoint localAddress)
         {
-            _channelSource.TrySetResult(context.Channel);
-            return base.ConnectAsync(context, remoteAddress, localAddress);
+            return ReportAsync(base.ConnectAsync(context, remoteAddress, localAddress), context.Channel);
+        }
+
+        /// <summary>
+        /// The channel is handed on once the bind or connect has succeeded; a failure is handed on
+        /// in its place.
+        /// </summary>
+        private async Task ReportAsync(Task operation, IChannel channel)
+        {
+            try
+            {
+                await operation;
+            }
+            catch (Exception exception)
+            {
+                _channelSource.TrySetException(exception);
+                throw;
+            }
+
+            _channelSource.TrySetResult(channel);
         }
 
         public override Task DisconnectAsync(IChannelHandlerContext context)

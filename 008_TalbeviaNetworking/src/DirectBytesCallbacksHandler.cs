@@ -20,7 +20,7 @@ namespace Talbevia.Networking
         }
         protected override void Decode(IChannelHandlerContext context, IByteBuffer input, List<object> output)
         {
-            _callback(context, input).WaitWithoutException();
+            _callback(context, input).WaitAndUnwrapException();
         }
     }
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Threading;
+using System.Threading.Tasks;
 using NLog;
 using NLog.Config;
 using NLog.Targets;
@@ -39,6 +41,23 @@ namespace Talbevia.Tests
             var machine = new StateMachine<Phase, Signal>(from);
             machine.SetupTransitionFrom(Phase.Idle).ByTrigger(Signal.Start).ToState(Phase.Running);
             Assert.Throws<InvalidOperationException>(() => machine.Fire(Signal.Stop));
+        }
+
+        [Fact]
+        public void ThreadSafeStateMachineFiresFromTheStateTheLastTriggerLeft()
+        {
+            var machine = new StateMachine<Phase, Signal>(Phase.Idle, threadSafe: true);
+            var inside = new ManualResetEventSlim();
+            var performed = 0;
+            machine.SetupTransitionFrom(Phase.Idle).ByTrigger(Signal.Start).ToState(Phase.Running)
+                   .OnPerform((s, a) => { performed++; inside.Set(); Thread.Sleep(300); });
+            var first = Task.Run(() => machine.Fire(Signal.Start));
+            Assert.True(inside.Wait(5000));
+
+            // Fired while the first is under way, the trigger finds Running, which it does not leave.
+            Assert.Throws<InvalidOperationException>(() => machine.Fire(Signal.Start));
+            first.Wait();
+            Assert.Equal(1, performed);
         }
 
         [Fact]

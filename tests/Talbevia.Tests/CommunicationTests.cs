@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
@@ -31,8 +32,23 @@ namespace Talbevia.Tests
             Assert.True(NetworkingTests.SpinWaitFor(() => process.Echoes.Contains("echo again")));
             Assert.Equal(3, process.Started.ToArray()[0].ExitCode);
 
+            // A helper that goes while it is written to is started again too.
+            process.EnqueueData("crash");
+            var feeding = Task.Run(async () =>
+            {
+                while (process.Started.Count < 3)
+                {
+                    process.EnqueueData("more");
+                    await Task.Delay(5);
+                }
+            });
+            Assert.True(NetworkingTests.SpinWaitFor(() => process.Started.Count == 3));
+            await feeding;
+            process.EnqueueData("third");
+            Assert.True(NetworkingTests.SpinWaitFor(() => process.Echoes.Contains("echo third")));
+
             await process.StopAsync();
-            var last = process.Started.ToArray()[1];
+            var last = process.Started.ToArray()[2];
             Assert.True(last.WaitForExit(10000));
             Assert.Equal(0, last.ExitCode);
         }
@@ -48,6 +64,13 @@ namespace Talbevia.Tests
             Assert.Equal(IPAddress.Loopback, nat.PublicAddress);
             Assert.Equal(NatPortMapping.PortPreservation, nat.PortMapping);
             reflector.Stop();
+
+            // A server that closes before its whole reply is an error, not a wait without end.
+            var closing = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            closing.Start();
+            _ = closing.AcceptSocketAsync().ContinueWith(t => t.Result.Close());
+            await Assert.ThrowsAsync<EndOfStreamException>(() => NetworkingTests.Within(NatTool.GetNatInfoAsync((IPEndPoint)closing.LocalEndpoint)));
+            closing.Stop();
         }
 
         private class EchoProcess : RemoteProcess

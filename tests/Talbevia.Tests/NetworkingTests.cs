@@ -1,7 +1,11 @@
 using System;
+using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Security;
 using System.Threading.Tasks;
 using Talbevia.Common.Security;
@@ -12,7 +16,9 @@ using Talbevia.Contracts.Handshake;
 using Talbevia.Networking;
 using Talbevia.Networking.Extensions;
 using DotNetty.Buffers;
+using DotNetty.Codecs;
 using DotNetty.Transport.Channels;
+using DotNetty.Transport.Channels.Embedded;
 using Xunit;
 
 namespace Talbevia.Tests
@@ -158,6 +164,38 @@ namespace Talbevia.Tests
             Assert.False((await nodes[0].GetChannel()).Open);
             occupied.Stop();
             Assert.False(taken.Open);
+        }
+
+        [Fact]
+        public void DecodersAndCallbacksPassOnWhatFails()
+        {
+            // A type that no message is made of is refused; a decoder tells the pipeline rather than read on.
+            var foreign = new MemoryStream();
+            new BinaryFormatter().Serialize(foreign, new ArrayList { 1 });
+            Assert.Throws<SerializationException>(() => BinaryEncoding.Decode(foreign.ToArray()));
+            Assert.Throws<DecoderException>(() => new EmbeddedChannel(new BinaryDecoder()).WriteInbound(Unpooled.WrappedBuffer(foreign.ToArray())));
+
+            // A value cut short waits for the rest of its bytes.
+            var descriptor = new byte[BinaryEncoding.GetSize(new HostDescriptor())];
+            BinaryEncoding.Encode(new HostDescriptor(), descriptor);
+            var decoder = new EmbeddedChannel(new BinaryDecoder());
+            Assert.False(decoder.WriteInbound(Unpooled.WrappedBuffer(descriptor, 0, 10)));
+            Assert.True(decoder.WriteInbound(Unpooled.WrappedBuffer(descriptor, 10, descriptor.Length - 10)));
+            Assert.IsType<HostDescriptor>(decoder.ReadInbound<object>());
+
+            var direct = new EmbeddedChannel(new DirectBytesCallbacksHandler((c, b) => Task.FromException(new InvalidOperationException("callback"))));
+            Assert.Throws<DecoderException>(() => direct.WriteInbound(Unpooled.WrappedBuffer(new byte[1])));
+
+            // A bind that fails is reported as the failure, not as a channel.
+            var source = Source<IChannel>();
+            var failing = new EmbeddedChannel(new FailingBind(), new ChannelCallbackHandler(source));
+            Assert.ThrowsAny<Exception>(() => failing.BindAsync(new IPEndPoint(IPAddress.Loopback, 0)).Wait());
+            Assert.Equal("bind", source.Task.Exception?.InnerException?.Message);
+        }
+
+        private class FailingBind : ChannelHandlerAdapter
+        {
+            public override Task BindAsync(IChannelHandlerContext context, EndPoint localAddress) => throw new InvalidOperationException("bind");
         }
 
         /// <summary>

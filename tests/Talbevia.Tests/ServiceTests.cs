@@ -137,6 +137,48 @@ namespace Talbevia.Tests
         }
 
         [Fact]
+        public void ControllerLetsGoOfAHostThatCannotStartAndHandsOutCopies()
+        {
+            var occupied = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            occupied.Start();
+            using (var controller = new WatchedController((IPEndPoint)occupied.LocalEndpoint))
+            {
+                var endPoints = controller.HostEndPoints;
+                controller.StartHost();
+                Assert.True(NetworkingTests.SpinWaitFor(() => controller.HostState == HostState.Broken && controller.Disposed.Count == 1));
+
+                occupied.Stop();
+                controller.StartHost();
+                Assert.True(NetworkingTests.SpinWaitFor(() => controller.HostEndPoints.Any()));
+                Assert.Empty(endPoints);
+            }
+        }
+
+        private class WatchedController : HostController
+        {
+            private readonly IPEndPoint _endPoint;
+
+            public WatchedController(IPEndPoint endPoint) : base(Common.Logging.TalbeviaLogManager.WrapLogger(nameof(WatchedController)), true) => _endPoint = endPoint;
+
+            public ConcurrentQueue<Host> Disposed { get; } = new ConcurrentQueue<Host>();
+
+            protected override Host CreateHost() => new WatchedHost(this, new HostSettings { TcpEndPoint = _endPoint, SecuritySettings = new HostSecuritySettings(new[] { Configured }) });
+
+            private class WatchedHost : Host
+            {
+                private readonly WatchedController _controller;
+
+                public WatchedHost(WatchedController controller, HostSettings settings) : base(settings) => _controller = controller;
+
+                protected override void OnDispose()
+                {
+                    base.OnDispose();
+                    _controller.Disposed.Enqueue(this);
+                }
+            }
+        }
+
+        [Fact]
         public void ServiceEventsStopAndStartHosting()
         {
             NewDataFolder();
@@ -165,7 +207,7 @@ namespace Talbevia.Tests
             service.SessionChange(Session(SessionChangeReason.ConsoleConnect));
             service.SessionChange(Session(SessionChangeReason.SessionLogon));
             service.SessionChange(Session(SessionChangeReason.ConsoleDisconnect));
-            Assert.Equal(new[] { ConsoleState.Locked, ConsoleState.Unlocked }, states.ToArray());
+            Assert.Equal(new[] { ConsoleState.Unlocked, ConsoleState.Locked }, states.ToArray());
             container.Dispose();
         }
 

@@ -65,6 +65,15 @@ namespace Talbevia.Tests
             Assert.Equal(2, created);
             Assert.Equal(1, disposed);
 
+            // Callers that come while the value is being created get that one value.
+            var pending = new TaskCompletionSource<object>();
+            var slow = new AsyncLazyEx<object>(() => { created++; return pending.Task; }, null);
+            var firstCall = slow.Value;
+            var secondCall = slow.Value;
+            pending.SetResult(new object());
+            Assert.Same(await firstCall, await secondCall);
+            Assert.Equal(3, created);
+
             // A disposer that fails still leaves the resource reset by the safe call.
             var failing = new AsyncLazyEx<object>(() => Task.FromResult(new object()), v => throw new InvalidOperationException());
             await failing.Value;

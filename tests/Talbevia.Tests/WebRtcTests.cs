@@ -111,6 +111,14 @@ namespace Talbevia.Tests
             var ice = Assert.IsAssignableFrom<IIceServerSettings>(Assert.Single((IEnumerable<object>)native.IceServers));
             Assert.Equal(("stun:first.test", "ice", "word"), (ice.Url, ice.Username, ice.Password));
             Assert.Equal(new WebRtcEndPoint("peer"), new WebRtcEndPoint("peer", "token").ToNative().ToWebRtcEndPoint());
+
+            // A negative connect timeout sets no limit: the most milliseconds that the signaling server is given.
+            var channel = new WebRtcChannel();
+            channel.Configuration.SetOption(WebRtcChannelOptions.SignalingSettings, new WebRtcSignalingSettings { SignalingServer = Server });
+            channel.Configuration.ConnectTimeout = System.Threading.Timeout.InfiniteTimeSpan;
+            var config = new PeerConfig();
+            WebRtcChannel.InitPeerConfig(config, channel.Configuration);
+            Assert.Equal(uint.MaxValue, config.SignalingConfig.Server.Timeout);
         }
     }
 }

@@ -16,9 +16,10 @@ namespace Talbevia.Extensions
             using (var stream = new MemoryStream())
             {
                 icon.Save(stream);
-                // Without OnLoad cache this frame may decode lazily from a stream that the using
-                // block has already disposed.
-                return BitmapFrame.Create(stream);
+                stream.Position = 0;
+                // With the OnLoad cache the frame is decoded now, before the using block disposes
+                // the stream.
+                return BitmapFrame.Create(stream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
             }
         }
     }

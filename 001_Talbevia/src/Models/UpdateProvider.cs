@@ -24,8 +24,9 @@ namespace Talbevia.Models
         {
             using (var httpClient = new HttpClient())
             {
-                // The status code is not checked; an error body goes straight to the JSON parser.
+                // An error status is reported as such, not parsed as version data.
                 var response = await httpClient.GetAsync(CheckUrl, token);
+                response.EnsureSuccessStatusCode();
                 var content = await response.Content.ReadAsStringAsync();
                 var versionInfo = JsonConvert.DeserializeObject<VersionInfo>(content);
                 return versionInfo.Version;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -46,6 +47,11 @@ namespace Talbevia.Communication.Handshake
                         var offset = receivedSize;
 
                         var size = await socket.ReceiveAsync(segment, SocketFlags.None);
+
+                        if (size == 0)
+                        {
+                            throw new EndOfStreamException($"NAT server {serverEndPoint} closed the connection before its whole reply");
+                        }
 
                         // Receives until the buffer is full, since TCP may split the reply.
                         receivedSize = offset + size;

@@ -39,8 +39,8 @@ namespace Talbevia.Networking.WebRtc
             if (peerConfig == null) throw new ArgumentNullException(nameof(peerConfig));
             if (channelConfig == null) throw new ArgumentNullException(nameof(channelConfig));
 
-            // A negative connect timeout is read as no limit and becomes TimeSpan.MaxValue before
-            // it is converted to a uint of milliseconds.
+            // A negative connect timeout is read as no limit and becomes TimeSpan.MaxValue; the
+            // milliseconds are capped at the largest uint, which the signaling server takes as no limit.
             var connectTimeout = channelConfig.ConnectTimeout < TimeSpan.Zero ? TimeSpan.MaxValue : channelConfig.ConnectTimeout;
 
             var signalingSettings = channelConfig.GetOption(WebRtcChannelOptions.SignalingSettings);
@@ -61,7 +61,7 @@ namespace Talbevia.Networking.WebRtc
                     Url = signalingServer.Url,
                     Username = signalingServer.Username,
                     Password = signalingServer.Password,
-                    Timeout = (uint)connectTimeout.TotalMilliseconds,
+                    Timeout = (uint)Math.Min(connectTimeout.TotalMilliseconds, uint.MaxValue),
                     UseSameWsUrl = true
                 }
             };
@@ -176,12 +176,12 @@ namespace Talbevia.Networking.WebRtc
                 // ignored
             }
 
-            // After CompleteAdding, any new incoming data fails TryAdd and is dropped; buffers
-            // still in the queue are released here.
+            // After CompleteAdding, any new incoming data is dropped; buffers still in the queue
+            // are released here, both their references, as no pipeline takes one.
             _inboundQueue.CompleteAdding();
             while (_inboundQueue.TryTake(out IByteBuffer buf))
             {
-                buf.Release();
+                buf.Release(2);
             }
             _state = State.Closed;
         }
@@ -286,10 +286,18 @@ namespace Talbevia.Networking.WebRtc
             Marshal.Copy(data, buf.Array, buf.ArrayOffset, size);
             buf.SetWriterIndex(size);
 
-            if (!_inboundQueue.TryAdd(buf)) return;
-            // The extra reference taken after a successful enqueue is given back by the Release in
-            // DoBeginRead or DoClose.
+            // The extra reference, taken before the buffer can be read from the queue, is given
+            // back by the Release in DoBeginRead or DoClose; a closed channel drops the buffer.
             buf.Retain();
+            try
+            {
+                _inboundQueue.Add(buf);
+            }
+            catch (InvalidOperationException)
+            {
+                buf.Release(2);
+                return;
+            }
 
             if (_isRegistered) Pipeline.Read();
         }

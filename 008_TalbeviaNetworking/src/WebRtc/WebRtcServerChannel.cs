@@ -83,7 +83,17 @@ namespace Talbevia.Networking.WebRtc
 				_accepter = CreateNativeAccepter(Configuration);
 				_accepter.PeerAccepted += OnAccept;
 				_accepter.Failed += OnFailed;
-				_accepter.Bind(addr.ToId());
+				try
+				{
+					_accepter.Bind(addr.ToId());
+				}
+				catch
+				{
+					// An accepter that could not bind is let go, so the channel is not Active.
+					_accepter.Close();
+					_accepter = null;
+					throw;
+				}
 				_localAddress = _accepter.LocalId.ToEndPoint();
 			}
 			catch (Exception ex)

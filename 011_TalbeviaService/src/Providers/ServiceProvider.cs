@@ -164,13 +164,13 @@ namespace Talbevia.Service.Providers
 
             switch (description.Reason)
             {
-                // Connect maps to Locked and disconnect to Unlocked, as written.
+                // A session that connects to the console unlocks it; one that leaves locks it.
                 case SessionChangeReason.ConsoleConnect:
-                    state = ConsoleState.Locked;
+                    state = ConsoleState.Unlocked;
 
                     break;
                 case SessionChangeReason.ConsoleDisconnect:
-                    state = ConsoleState.Unlocked;
+                    state = ConsoleState.Locked;
 
                     break;
             }

@@ -90,34 +90,37 @@ namespace Talbevia.Common
         /// <param name="args">Trigger event args</param>
         public void Fire(TTrigger trigger, object args)
         {
-            Transitions.TryGetValue(State, out var triggers);
-
-            if (triggers == null)
-            {
-                throw new InvalidOperationException($"'{State}' state doesn't contain '{trigger}' trigger");
-            }
-
-            if (!triggers.ContainsKey(trigger))
-            {
-                throw new InvalidOperationException($"Transition from '{State}' state by '{trigger}' is not configured");
-            }
-
             var lockAcquired = false;
-            var transition = triggers[trigger];
-
-            if (transition.IgnoreStates.Contains(State))
-            {
-                return;
-            }
 
             try
             {
-                transition.Validate();
-
+                // The state is read under the lock as well, so that concurrent triggers each start
+                // from the state the one before them left.
                 if (_threadSafe)
                 {
                     Monitor.Enter(_locker, ref lockAcquired);
                 }
+
+                Transitions.TryGetValue(State, out var triggers);
+
+                if (triggers == null)
+                {
+                    throw new InvalidOperationException($"'{State}' state doesn't contain '{trigger}' trigger");
+                }
+
+                if (!triggers.ContainsKey(trigger))
+                {
+                    throw new InvalidOperationException($"Transition from '{State}' state by '{trigger}' is not configured");
+                }
+
+                var transition = triggers[trigger];
+
+                if (transition.IgnoreStates.Contains(State))
+                {
+                    return;
+                }
+
+                transition.Validate();
 
                 if (transition.TransformState != null)
                     State = transition.TransformState.Value;

@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using Nito.AsyncEx;
 
 namespace Talbevia.Common.Threading
 {
@@ -21,6 +22,11 @@ namespace Talbevia.Common.Threading
         private readonly Func<Task<T>> _factory;
 
         /// <summary>
+        /// Held while the value is created, so callers that come meanwhile get the same value.
+        /// </summary>
+        private readonly AsyncLock _locker;
+
+        /// <summary>
         /// The value, once it has been created.
         /// </summary>
         private T _value;
@@ -40,6 +46,7 @@ namespace Talbevia.Common.Threading
 
             _disposer = disposer;
             _factory = factory;
+            _locker = new AsyncLock();
         }
 
         /// <summary>
@@ -58,7 +65,10 @@ namespace Talbevia.Common.Threading
         /// <returns></returns>
         public async Task<T> CreateOrGetValueAsync()
         {
-            return _value ??= await _factory();
+            using (await _locker.LockAsync())
+            {
+                return _value ??= await _factory();
+            }
         }
 
         /// <summary>

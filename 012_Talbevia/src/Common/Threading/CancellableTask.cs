@@ -239,46 +239,50 @@ namespace Talbevia.Common.Threading
             }
         }
 
-        private void CallbackAction()
+        private void CallbackAction(CancellationToken token)
         {
-            _action(_cancellationSource.Token);
+            _action(token);
         }
 
-        private void CallbackParamAction()
+        private void CallbackParamAction(CancellationToken token)
         {
-            _actionParam(_cancellationSource.Token, _state);
+            _actionParam(token, _state);
         }
 
-        private Task CallbackParamTask()
+        private Task CallbackParamTask(CancellationToken token)
         {
-            return _functionParam(_cancellationSource.Token, _state);
+            return _functionParam(token, _state);
         }
 
-        private Task CallbackTask()
+        private Task CallbackTask(CancellationToken token)
         {
-            return _function(_cancellationSource.Token);
+            return _function(token);
         }
 
+        /// <summary>
+        /// The callbacks are given the token of this run: a Stop may clear the source before the
+        /// task has begun.
+        /// </summary>
         private Task CreateTask(CancellationToken token)
         {
             if (_function != null)
             {
-                return Task.Run((Func<Task>) CallbackTask, token);
+                return Task.Run(() => CallbackTask(token), token);
             }
 
             if (_functionParam != null)
             {
-                return Task.Run((Func<Task>) CallbackParamTask, token);
+                return Task.Run(() => CallbackParamTask(token), token);
             }
 
             if (_action != null)
             {
-                return Task.Run((Action) CallbackAction, token);
+                return Task.Run(() => CallbackAction(token), token);
             }
 
             if (_actionParam != null)
             {
-                return Task.Run((Action) CallbackParamAction, token);
+                return Task.Run(() => CallbackParamAction(token), token);
             }
 
             throw new InvalidOperationException();

@@ -167,6 +167,9 @@ namespace Talbevia.Common.Threading
 
             _task.Stop();
 
+            // Commands enqueued from now on fail instead of waiting for a queue that has stopped.
+            _procState.Commands.CompleteAdding();
+
             Clear();
         }
 
