@@ -129,6 +129,8 @@ namespace Talbevia.Tests
             viewer.ClientConnected += (s, e) => connected.TrySetResult(e);
             await viewer.StartAsync();
             await Within(connected.Task);
+            // The host lists the viewer once its write of the authorization result has completed.
+            Assert.True(SpinWaitFor(() => host.GetActiveConnectionsAsync().Result.Any()));
             Assert.Equal(new[] { IPAddress.Loopback }, await host.GetActiveConnectionsAsync());
 
             // A public host is named by its WebRTC id.
