@@ -40,7 +40,8 @@ namespace Talbevia.Networking.WebRtc
             if (channelConfig == null) throw new ArgumentNullException(nameof(channelConfig));
 
             // A negative connect timeout is read as no limit and becomes TimeSpan.MaxValue; the
-            // milliseconds are capped at the largest uint, which the signaling server takes as no limit.
+            // milliseconds are capped at the largest uint, which the signaling server takes as no
+            // limit.
             var connectTimeout = channelConfig.ConnectTimeout < TimeSpan.Zero ? TimeSpan.MaxValue : channelConfig.ConnectTimeout;
 
             var signalingSettings = channelConfig.GetOption(WebRtcChannelOptions.SignalingSettings);
