@@ -7,8 +7,8 @@ namespace Talbevia.Common
     {
         /// <summary>
         /// Keeps a record of a crash: an exception that nothing handles is written to
-        /// "{name}.crash.txt" in the settings folder before the process ends. (A Windows minidump
-        /// needs the system's dump writer, which is not here.)
+        /// "{name}.crash.txt" in the settings folder before the process ends. (No minidump is written:
+        /// that needs the Windows dump writer.)
         /// </summary>
         public static void EnableCrashDump(string name)
         {

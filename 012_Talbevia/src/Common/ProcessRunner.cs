@@ -6,8 +6,8 @@ namespace Talbevia.Common
 {
     /// <summary>
     /// Starts helper processes. Starting in another user session, with UI access or with other
-    /// privileges needs the Windows session API; here a process starts in the caller's own
-    /// session with the caller's rights, which is all this machine allows.
+    /// privileges needs the Windows session API; this runner starts a process in the caller's own
+    /// session with the caller's rights.
     /// </summary>
     public static class ProcessRunner
     {

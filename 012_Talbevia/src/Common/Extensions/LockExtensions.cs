@@ -31,12 +31,12 @@ namespace Talbevia.Common.Extensions
         {
             if (locker == null)
             {
-                throw new System.ArgumentNullException(nameof(locker));
+                throw new ArgumentNullException(nameof(locker));
             }
 
             // The trace is written only after the lock is acquired. A caller that is still waiting
             // produces no ENTER line.
-            var token = await locker.ReaderLockAsync();
+            var releaser = await locker.ReaderLockAsync();
 
             Logger.Trace($"{EnterPrefix} ReaderLockAsync ENTER ({caller}: {line} | {Thread.CurrentThread.ManagedThreadId})");
 
@@ -44,7 +44,7 @@ namespace Talbevia.Common.Extensions
             // id logged is that of the disposing thread.
             return new DisposableAggregator(() =>
             {
-                token.Dispose();
+                releaser.Dispose();
                 Logger.Trace($"{ExitPrefix} ReaderLockAsync EXIT ({caller}: {line}) | {Thread.CurrentThread.ManagedThreadId})");
             });
         }
@@ -53,18 +53,18 @@ namespace Talbevia.Common.Extensions
         {
             if (locker == null)
             {
-                throw new System.ArgumentNullException(nameof(locker));
+                throw new ArgumentNullException(nameof(locker));
             }
 
             // Writer acquisition is exclusive, so the ENTER line appears only once all readers and
             // writers have released the lock.
-            var token = await locker.WriterLockAsync();
+            var releaser = await locker.WriterLockAsync();
 
             Logger.Trace($"{EnterPrefix} WriterLockAsync ENTER ({caller}: {line}) | {Thread.CurrentThread.ManagedThreadId})");
 
             return new DisposableAggregator(() =>
             {
-                token.Dispose();
+                releaser.Dispose();
                 Logger.Trace($"{ExitPrefix} WriterLockAsync EXIT ({caller}: {line}) | {Thread.CurrentThread.ManagedThreadId})");
             });
         }

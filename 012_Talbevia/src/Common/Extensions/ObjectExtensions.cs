@@ -42,8 +42,7 @@ namespace Talbevia.Common.Extensions
 
             foreach (var item in enumerable)
             {
-                // A null item throws here when it is reached, because the extension call cannot be
-                // made on null.
+                // A null item gives a null clone.
                 yield return item.Clone<T>();
             }
         }
@@ -64,7 +63,7 @@ namespace Talbevia.Common.Extensions
         {
             if (obj == null)
             {
-                throw new System.ArgumentNullException(nameof(obj));
+                throw new ArgumentNullException(nameof(obj));
             }
 
             // Uses the runtime type of the object, not the declared type of the variable.

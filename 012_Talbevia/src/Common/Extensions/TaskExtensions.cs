@@ -22,13 +22,13 @@ namespace Talbevia.Common.Extensions
             }
 
             // The source cancels only the delay timer. The awaited task itself is never cancelled.
-            using (var timeoutToken = new CancellationTokenSource())
+            using (var timeoutSource = new CancellationTokenSource())
             {
-                var completedTask = await Task.WhenAny(task, Task.Delay(timeout, timeoutToken.Token));
+                var completedTask = await Task.WhenAny(task, Task.Delay(timeout, timeoutSource.Token));
                 if (completedTask == task)
                 {
                     // Stops the pending delay once the task wins, so no timer outlives the call.
-                    timeoutToken.Cancel();
+                    timeoutSource.Cancel();
                     // Awaiting again rethrows the task's own exception or cancellation.
                     await task;
                     return;
@@ -51,14 +51,14 @@ namespace Talbevia.Common.Extensions
                 throw new ArgumentNullException(nameof(task));
             }
 
-            using (var timeoutToken = new CancellationTokenSource())
+            using (var timeoutSource = new CancellationTokenSource())
             {
                 // Same race as the non-generic overload. Whichever finishes first, the task or the
                 // delay, decides the outcome.
-                var completedTask = await Task.WhenAny(task, Task.Delay(timeout, timeoutToken.Token));
+                var completedTask = await Task.WhenAny(task, Task.Delay(timeout, timeoutSource.Token));
                 if (completedTask == task)
                 {
-                    timeoutToken.Cancel();
+                    timeoutSource.Cancel();
                     // Returns the task's result, or rethrows its exception.
                     return await task;
                 }

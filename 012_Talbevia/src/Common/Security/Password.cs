@@ -30,9 +30,9 @@ namespace Talbevia.Common.Security
             return left.Equals(right);
         }
 
-        public static implicit operator Password(string plane)
+        public static implicit operator Password(string plain)
         {
-            return new Password(plane);
+            return new Password(plain);
         }
 
         public static implicit operator string(Password password)
@@ -49,15 +49,15 @@ namespace Talbevia.Common.Security
 
         #region Static methods
 
-        private static string ComputeSHA256(string planeData)
+        private static string ComputeSHA256(string plainData)
         {
-            if (planeData == null)
+            if (plainData == null)
             {
-                throw new ArgumentNullException(nameof(planeData));
+                throw new ArgumentNullException(nameof(plainData));
             }
 
             using var sha = SHA256.Create();
-            var       hash = sha.ComputeHash(Encoding.UTF8.GetBytes(planeData));
+            var       hash = sha.ComputeHash(Encoding.UTF8.GetBytes(plainData));
 
             var builder = new StringBuilder();
 
@@ -73,15 +73,15 @@ namespace Talbevia.Common.Security
 
         #region Constructors and Destructors
 
-        private Password(string planePassword, bool computeHash)
+        private Password(string plainPassword, bool computeHash)
         {
-            planePassword = planePassword ?? string.Empty;
+            plainPassword = plainPassword ?? string.Empty;
 
-            Hash = computeHash ? ComputeSHA256(planePassword) : planePassword;
+            Hash = computeHash ? ComputeSHA256(plainPassword) : plainPassword;
         }
 
-        public Password(string planePassword)
-            : this(planePassword, true)
+        public Password(string plainPassword)
+            : this(plainPassword, true)
         {
         }
 

@@ -136,10 +136,10 @@ namespace Talbevia.Common.Threading
         /// </summary>
         public async Task ResetValueAsync()
         {
-            if (_value is T traverse)
+            if (_value is T value)
             {
                 if (_disposer != null)
-                    await _disposer(traverse);
+                    await _disposer(value);
             }
 
             //All done, reset value

@@ -162,7 +162,7 @@ namespace Talbevia.Common.Threading
         /// </summary>
         public void Stop()
         {
-            Stop(-1, CancellationToken.None);
+            Stop(Timeout.Infinite, CancellationToken.None);
         }
 
         /// <summary>

@@ -70,7 +70,7 @@ namespace Talbevia.Common.Threading
                 // Pumping commands out of the queue
                 while (!token.IsCancellationRequested)
                 {
-                    if (commands.TryTake(out var operation, -1, token))
+                    if (commands.TryTake(out var operation, Timeout.Infinite, token))
                     {
                         try
                         {
@@ -85,14 +85,14 @@ namespace Talbevia.Common.Threading
                                 var parameters = new object[] {threadState.State};
                                 parameters = parameters.Concat(operation.Arguments).ToArray();
 
-                                // Queue should be handling only aync methods
-                                var awaiter = (Task) methodInfo.Invoke(owner, parameters);
+                                // Queue should be handling only async methods
+                                var task = (Task) methodInfo.Invoke(owner, parameters);
 
                                 // Waiting and resolving
-                                await awaiter;
+                                await task;
 
                                 // Getting the task result after execution
-                                var result = GetResult(awaiter);
+                                var result = GetResult(task);
                                 operation.SetResult(result);
                             }
                             else
@@ -125,7 +125,7 @@ namespace Talbevia.Common.Threading
         #region Constructors and Destructors
 
         /// <summary>
-        /// Initializes a new instance of the AsyncContext class which
+        /// Initializes a new instance of the CommandQueue class which
         /// wraps the given state.
         /// </summary>
         public CommandQueue()
@@ -134,13 +134,13 @@ namespace Talbevia.Common.Threading
         }
 
         /// <summary>
-        /// Initializes a new instance of the AsyncContext class which
+        /// Initializes a new instance of the CommandQueue class which
         /// wraps the given state.
         /// </summary>
         /// <param name="state">The state to wrap.</param>
         public CommandQueue(TState state)
         {
-            _procState = new ThreadProcState(state ?? default);
+            _procState = new ThreadProcState(state);
             _task      = new CancellableTask(StaticThreadProc, _procState);
             _task.Run();
         }
@@ -158,8 +158,7 @@ namespace Talbevia.Common.Threading
         #region IDisposable implementation
 
         /// <summary>
-        /// Disposes the currently wrapped state value after waiting for all
-        /// commands to complete.
+        /// Stops the queue, refuses further commands and cancels those still queued.
         /// </summary>
         public void Dispose()
         {
@@ -297,12 +296,12 @@ namespace Talbevia.Common.Threading
             /// </exception>
             public HandlerInfo(MethodInfo methodInfo, WeakReference owner)
             {
-                if (methodInfo == null!)
+                if (methodInfo == null)
                 {
                     throw new ArgumentNullException(nameof(methodInfo));
                 }
 
-                if (owner == null!)
+                if (owner == null)
                 {
                     throw new ArgumentNullException(nameof(owner));
                 }
