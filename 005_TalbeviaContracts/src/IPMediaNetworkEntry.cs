@@ -74,8 +74,7 @@ namespace Talbevia.Contracts {
         public override int GetHashCode() {
             unchecked {
                 int hash = base.GetHashCode();
-                // Covers the same fields as Equals. One step: previous hash 2 and passphrase hash
-                // 5 give 2 * 397 ^ 5 = 799. Unchecked lets the product wrap instead of throwing.
+                // Covers the same fields as Equals. Unchecked lets the product wrap instead of throwing.
                 hash = (hash * 397) ^ (Passphrase != null ? Passphrase.GetHashCode() : 0);
                 hash = (hash * 397) ^ (int)Protocol;
                 return hash;

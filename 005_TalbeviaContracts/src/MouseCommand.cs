@@ -10,12 +10,12 @@ namespace Talbevia.Contracts
         /// <summary>
         /// MousePoint and WheelDelta keep their defaults here.
         /// </summary>
-        public MouseCommand(MouseHookEvent mouseEvent, uint[] keyMods) : base(keyMods)
+        public MouseCommand(MouseHookEvent mouseEvent, uint[] modKeys) : base(modKeys)
         {
             Event = mouseEvent;
         }
 
-        public MouseCommand(MouseHookEvent mouseEvent, Point mousePoint, uint[] keyMods) : this(mouseEvent, keyMods)
+        public MouseCommand(MouseHookEvent mouseEvent, Point mousePoint, uint[] modKeys) : this(mouseEvent, modKeys)
         {
             MousePoint = mousePoint;
         }

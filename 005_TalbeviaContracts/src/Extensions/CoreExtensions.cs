@@ -9,8 +9,8 @@ namespace Talbevia.Contracts.Extensions
     public static class CoreExtensions
     {
         /// <summary>
-        /// Converts the managed grabber choice to the native enum; values outside the three defined
-        /// members throw.
+        /// Converts the managed grabber choice to the native enum: Auto, DesktopDuplication and GDI are
+        /// mapped, any other value (DX included) throws.
         /// </summary>
         public static VIDEO_GRABBER_TYPE ToNative(this ScreenGrabberType screenGrabberType)
         {

@@ -18,11 +18,11 @@ namespace Talbevia.Contracts.Handshake
         /// <summary>
         /// A null endpoint is rejected here, so PrivateEndPoint starts out non-null.
         /// </summary>
-        public ResolveAddressRequest(IPEndPoint localEndPoint)
+        public ResolveAddressRequest(IPEndPoint privateEndPoint)
         {
-            if (localEndPoint == null) throw new ArgumentNullException(nameof(localEndPoint));
+            if (privateEndPoint == null) throw new ArgumentNullException(nameof(privateEndPoint));
 
-            PrivateEndPoint = localEndPoint;
+            PrivateEndPoint = privateEndPoint;
         }
 
         #region Request Response
