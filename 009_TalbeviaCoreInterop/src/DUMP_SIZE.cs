@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 namespace Talbevia.Core.Interop
 {
     /// <summary>
-    /// COM-imported enum. The member order sets the native values 0, 1 and 2, so members must not
+    /// Native enum. The member order sets the native values 0, 1 and 2, so members must not
     /// be reordered.
     /// </summary>
     public enum DUMP_SIZE

@@ -1,7 +1,5 @@
 namespace Talbevia.Core.Interop 
 {
-    using ComTypes = System.Runtime.InteropServices.ComTypes;
-
     /// <summary>
     /// Enum values are shared with native code; changing any number changes what the engine
     /// receives.
@@ -21,11 +19,11 @@ namespace Talbevia.Core.Interop
         ET_AUTO = 7,
     }
     
+    /// <summary>
+    /// Severity rises with the value, from 0 for a warning to 2 for critical.
+    /// </summary>
     public enum ERROR_TYPE
     {
-        /// <summary>
-        /// Severity rises with the value, from 0 for a warning to 2 for critical.
-        /// </summary>
         ET_WARNING = 0,
         ET_RECOVERABLE = 1,
         ET_CRITICAL = 2,
@@ -66,5 +64,26 @@ namespace Talbevia.Core.Interop
     {
         PT_NATIVE = 0,
         PT_WEBRTC = 1
+    }
+
+    /// <summary>
+    /// The numeric values must match the native definition exactly.
+    /// </summary>
+    public enum AUDIO_ENCODER_TYPE
+    {
+        AET_AAC = 0,
+        AET_MPEG2 = 1
+    }
+
+    /// <summary>
+    /// DP_RTC has no IPMediaProtocol counterpart and is used only for WebRTC entries.
+    /// </summary>
+    public enum DST_PROT
+    {
+        DP_UDP = 0,
+        DP_SRT = 1,
+        DP_RTC = 2,
+        DP_SRTLL = 3,
+        DP_TCP = 4
     }
 }

@@ -1,9 +1,7 @@
 namespace Talbevia.Core.Interop 
 {
-    using ComTypes = System.Runtime.InteropServices.ComTypes;
-
     /// <summary>
-    /// Embedded COM interop type; the GUID must match the native IEngine interface, and member
+    /// COM interface; the GUID must match the native IEngine interface, and member
     /// order defines the vtable slots, so members must not be reordered or inserted.
     /// </summary>
     [System.Runtime.InteropServices.ComImportAttribute()]

@@ -1,7 +1,5 @@
 namespace Talbevia.Core.Interop 
 {
-    using ComTypes = System.Runtime.InteropServices.ComTypes;
-
     /// <summary>
     /// Pack 4 with int then uint gives an 8-byte layout matching the native struct; field order and
     /// types must not change.
