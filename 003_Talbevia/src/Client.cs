@@ -68,11 +68,11 @@ namespace Talbevia
             var handlers = new List<Func<IChannelHandler>>
             {
                 () => new ConnectionCallbackHandler(this),
-                () => new DataCallbackDelegateHandle<HostDescriptor>(OnHostDescriptorAsync),
-                () => new DataCallbackDelegateHandle<AuthorizationResult>(OnAuthorizedAsync),
-                () => new DataCallbackDelegateHandle<DisplaysInfo>(OnDisplaysInfoAsync),
-                () => new DataCallbackDelegateHandle<Error>(OnErrorAsync),
-                () => new ErrorCallabackHandler(this)
+                () => new DataCallbackDelegateHandler<HostDescriptor>(OnHostDescriptorAsync),
+                () => new DataCallbackDelegateHandler<AuthorizationResult>(OnAuthorizedAsync),
+                () => new DataCallbackDelegateHandler<DisplaysInfo>(OnDisplaysInfoAsync),
+                () => new DataCallbackDelegateHandler<Error>(OnErrorAsync),
+                () => new ErrorCallbackHandler(this)
             };
 
             // One password: all the viewer sends is encrypted with it, and the host finds which

@@ -105,7 +105,7 @@ namespace Talbevia
                 () => new AuthorizationHandler(_passwordManager, this),
                 () => new ConnectionCallbackHandler(this),
                 () => new DataCallbackHandler<ClientDescriptor>(this),
-                () => new ErrorCallabackHandler(this)
+                () => new ErrorCallbackHandler(this)
             };
 
             return new NetworkNodeAggregator(new NetworkNodeAggregatorSettings { Factories = factories }, channelHandlers, TalbeviaLogManager.WrapLogger(Logger, nameof(NetworkNode)));

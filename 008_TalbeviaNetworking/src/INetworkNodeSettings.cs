@@ -31,9 +31,9 @@ namespace Talbevia.Networking
 		PasswordManager PasswordManager { get; }
 
 		/// <summary>
-		/// Gets/sets remote endpoint to bind network node to.
+		/// Gets remote endpoint to connect network node to.
 		/// </summary>
-		/// <returns><see cref="EndPoint"/> describing the remote endpoint to bind network node to</returns>
+		/// <returns><see cref="EndPoint"/> describing the remote endpoint to connect network node to</returns>
 		EndPoint RemoteEndPoint { get; }
 
 		#endregion

@@ -12,7 +12,7 @@ namespace Talbevia.Networking
 
         private class Channel : IChannel
         {
-            private const string NotSupportedError = "Operation it not supported by aggregated channel";
+            private const string NotSupportedError = "Operation is not supported by aggregated channel";
             private readonly List<IChannel>      _channels;
 
             public Channel(IEnumerable<IChannel> channels)

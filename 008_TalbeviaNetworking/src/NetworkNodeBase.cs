@@ -23,7 +23,7 @@ namespace Talbevia.Networking
             if (settings == null) throw new ArgumentNullException(nameof(settings));
             if (handlers == null) throw new ArgumentNullException(nameof(handlers));
 
-            Settings       = ((ICloneable)settings).Clone<TSettings>();
+            Settings       = settings.Clone<TSettings>();
             Handlers       = new ReadOnlyCollection<Func<IChannelHandler>>(handlers);
             Logger         = logger ?? TalbeviaLogManager.WrapLogger(GetType().GetDisplayName());
             _locker        = new AsyncLock();
@@ -97,7 +97,7 @@ namespace Talbevia.Networking
                 if(handlers.Any(h => h is MessageReceiver))    throw new InvalidOperationException("No external message receivers are supported");
                 if(handlers.Any(h => h is MessageSender))      throw new InvalidOperationException("No external message senders are supported");
 
-                PasswordManager passwordManager = ((ICloneable)Settings.PasswordManager).Clone<PasswordManager>() ?? new PasswordManager(Talbevia.Common.Security.Password.Empty);
+                PasswordManager passwordManager = Settings.PasswordManager.Clone<PasswordManager>() ?? new PasswordManager(Talbevia.Common.Security.Password.Empty);
                 pipeline.AddLast(nameof(MessageFramer),  new MessageFramer());
                 pipeline.AddLast(nameof(MessageSender),  new MessageSender(passwordManager));
                 pipeline.AddLast(nameof(MessageReceiver),new MessageReceiver(passwordManager));

@@ -29,7 +29,7 @@ namespace Talbevia.Networking
         public TcpClient(TcpSettings settings, IList<Func<IChannelHandler>> handlers, ILogger logger)
             : base(settings, handlers, logger)
         {
-            // A count of zero or less is rejected here, before the value is cast to int and used
+            // A count of zero is rejected here, before the value is cast to int and used
             // to size the event loop group.
             if (settings.ChildEventLoopCount <= 0) throw new ArgumentOutOfRangeException(nameof(settings.ChildEventLoopCount));
             _locker = new AsyncLock();

@@ -24,7 +24,7 @@ namespace Talbevia.Notifier
 
         protected override IEnumerable<Func<IChannelHandler>> GetHandlers()
         {
-            yield return () => new DataCallbackDelegateHandle<HostClientCollection>((context, clients) =>
+            yield return () => new DataCallbackDelegateHandler<HostClientCollection>((context, clients) =>
             {
                 _window.BeginInvoke(new Action(() => _window.Show(clients)));
                 return Task.CompletedTask;

@@ -32,8 +32,8 @@ namespace Talbevia.Remote
 
         protected override IEnumerable<Func<IChannelHandler>> GetHandlers()
         {
-            yield return () => new DataCallbackDelegateHandle<GrabberSettings>(OnGrabberSettingsAsync);
-            yield return () => new DataCallbackDelegateHandle<ClientCommand>(OnClientCommandAsync);
+            yield return () => new DataCallbackDelegateHandler<GrabberSettings>(OnGrabberSettingsAsync);
+            yield return () => new DataCallbackDelegateHandler<ClientCommand>(OnClientCommandAsync);
         }
 
         protected override Task OnConnectedAsync(IChannelHandlerContext context)

@@ -38,7 +38,7 @@ namespace Talbevia.Tests.Helper
 
             protected override IEnumerable<Func<IChannelHandler>> GetHandlers()
             {
-                yield return () => new DataCallbackDelegateHandle<string>((context, text) =>
+                yield return () => new DataCallbackDelegateHandler<string>((context, text) =>
                 {
                     if (text == "crash")
                     {

@@ -90,7 +90,7 @@ namespace Talbevia.Tests
 
             protected override IEnumerable<Func<IChannelHandler>> GetHandlers()
             {
-                yield return () => new DataCallbackDelegateHandle<string>((context, text) =>
+                yield return () => new DataCallbackDelegateHandler<string>((context, text) =>
                 {
                     Echoes.Add(text);
                     return Task.CompletedTask;

@@ -34,7 +34,7 @@ namespace Talbevia.Tests
         private static TcpClient Viewer(IPEndPoint host, Password password, ConcurrentQueue<object> received)
         {
             return new TcpClient(new TcpSettings { RemoteEndPoint = host, PasswordManager = new PasswordManager(password) },
-                new Func<IChannelHandler>[] { () => new DataCallbackDelegateHandle<object>((c, m) => { received.Enqueue(m); return Task.CompletedTask; }) });
+                new Func<IChannelHandler>[] { () => new DataCallbackDelegateHandler<object>((c, m) => { received.Enqueue(m); return Task.CompletedTask; }) });
         }
 
         internal static MediaStream Stream(int port)
@@ -122,7 +122,7 @@ namespace Talbevia.Tests
         {
             var observer = new Observer();
             var errors = new ConcurrentQueue<Exception>();
-            var channel = new EmbeddedChannel(new LicenseHandler(observer), new ErrorCallabackHandler(new Errors(errors)));
+            var channel = new EmbeddedChannel(new LicenseHandler(observer), new ErrorCallbackHandler(new Errors(errors)));
 
             channel.WriteInbound(new ClientDescriptor());
             Assert.Null(channel.ReadInbound<object>());

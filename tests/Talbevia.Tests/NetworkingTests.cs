@@ -52,11 +52,11 @@ namespace Talbevia.Tests
             var error = Source<Exception>();
             var listener = Listener(null,
                 () => new ConnectionCallbackDelegateHandler(c => { connected.TrySetResult(true); return Task.CompletedTask; }, c => { disconnected.TrySetResult(true); return Task.CompletedTask; }),
-                () => new DataCallbackDelegateHandle<DisplaysInfo>((c, d) => c.WriteAndFlushAsync(new HostDescriptor(new Version(1, 2)))),
-                () => new DataCallbackDelegateHandle<ClientDescriptor>((c, d) => throw new InvalidOperationException("bad descriptor")),
-                () => new ErrorCallabackHandler(new ErrorCallback(error)));
+                () => new DataCallbackDelegateHandler<DisplaysInfo>((c, d) => c.WriteAndFlushAsync(new HostDescriptor(new Version(1, 2)))),
+                () => new DataCallbackDelegateHandler<ClientDescriptor>((c, d) => throw new InvalidOperationException("bad descriptor")),
+                () => new ErrorCallbackHandler(new ErrorCallback(error)));
             var channel = await listener.StartAsync();
-            var client = Client(channel, null, () => new DataCallbackDelegateHandle<HostDescriptor>((c, d) => { received.TrySetResult(d); return Task.CompletedTask; }));
+            var client = Client(channel, null, () => new DataCallbackDelegateHandler<HostDescriptor>((c, d) => { received.TrySetResult(d); return Task.CompletedTask; }));
             var clientChannel = await client.StartAsync();
 
             await clientChannel.WriteAndFlushAsync(new DisplaysInfo());
@@ -99,20 +99,20 @@ namespace Talbevia.Tests
             var hostReceived = Source<DisplaysInfo>();
             var listener = Listener(passwords,
                 () => new AuthorizationHandler(passwords, new AuthorizationCallback(authorized)),
-                () => new DataCallbackDelegateHandle<DisplaysInfo>(async (c, d) =>
+                () => new DataCallbackDelegateHandler<DisplaysInfo>(async (c, d) =>
                 {
                     hostReceived.TrySetResult(d);
                     await c.WriteAndFlushAsync(new HostDescriptor());
                     await c.WriteAndFlushAsync(new DisplaysInfo());
                 }),
-                () => new ErrorCallabackHandler(new ErrorCallback(refused)));
+                () => new ErrorCallbackHandler(new ErrorCallback(refused)));
             var channel = await listener.StartAsync();
 
             var result = Source<AuthorizationResult>();
             var frames = new ConcurrentQueue<Tuple<Encryptors, object>>();
             var client = Client(channel, new PasswordManager(Password.Create("second")),
-                () => new DataCallbackDelegateHandle<AuthorizationResult>((c, d) => { result.TrySetResult(d); return Task.CompletedTask; }),
-                () => new DataCallbackDelegateHandle<object>((c, d) => { frames.Enqueue(Tuple.Create(Encryptors.None, d)); return Task.CompletedTask; }));
+                () => new DataCallbackDelegateHandler<AuthorizationResult>((c, d) => { result.TrySetResult(d); return Task.CompletedTask; }),
+                () => new DataCallbackDelegateHandler<object>((c, d) => { frames.Enqueue(Tuple.Create(Encryptors.None, d)); return Task.CompletedTask; }));
             var clientChannel = await client.StartAsync();
             var headers = new ConcurrentQueue<Encryptors>();
             clientChannel.Pipeline.AddAfter(nameof(MessageFramer), "headers", new HeaderSniffer(headers));
@@ -129,7 +129,7 @@ namespace Talbevia.Tests
             // A password the host does not accept is refused: nothing is authorized and no result comes back.
             var wrongResult = Source<AuthorizationResult>();
             var wrong = Client(channel, new PasswordManager(Password.Create("third")),
-                () => new DataCallbackDelegateHandle<AuthorizationResult>((c, d) => { wrongResult.TrySetResult(d); return Task.CompletedTask; }));
+                () => new DataCallbackDelegateHandler<AuthorizationResult>((c, d) => { wrongResult.TrySetResult(d); return Task.CompletedTask; }));
             await (await wrong.StartAsync()).WriteAndFlushAsync(new AuthorizationData(Password.Create("third")));
             Assert.IsType<SecurityException>((await Within(refused.Task)).InnerException);
             Assert.False(wrongResult.Task.Wait(300));

@@ -78,7 +78,7 @@ namespace Talbevia.Tests
         {
             var received = new ConcurrentQueue<object>();
             var viewer = new TcpClient(new TcpSettings { RemoteEndPoint = new IPEndPoint(IPAddress.Loopback, port), PasswordManager = new PasswordManager(password) },
-                new Func<IChannelHandler>[] { () => new DataCallbackDelegateHandle<object>((c, m) => { received.Enqueue(m); return Task.CompletedTask; }) });
+                new Func<IChannelHandler>[] { () => new DataCallbackDelegateHandler<object>((c, m) => { received.Enqueue(m); return Task.CompletedTask; }) });
             await (await viewer.StartAsync()).WriteAndFlushAsync(new AuthorizationData(password));
             Assert.True(NetworkingTests.SpinWaitFor(() => received.Any(m => m is AuthorizationResult || m is Error)));
             return received;

@@ -36,7 +36,7 @@ namespace Talbevia.Tests
             var listener = new WebRtcListener(Settings(new WebRtcEndPoint("host", "secret"), null), new Func<IChannelHandler>[]
             {
                 () => new ConnectionCallbackDelegateHandler(c => Task.CompletedTask, c => { disconnected.TrySetResult(true); return Task.CompletedTask; }),
-                () => new DataCallbackDelegateHandle<DisplaysInfo>((c, d) => c.WriteAndFlushAsync(new HostDescriptor(new Version(1, 2))))
+                () => new DataCallbackDelegateHandler<DisplaysInfo>((c, d) => c.WriteAndFlushAsync(new HostDescriptor(new Version(1, 2))))
             }, null);
             await listener.StartAsync();
             Assert.Equal("host", listener.LocalId);
@@ -44,7 +44,7 @@ namespace Talbevia.Tests
             var received = new BlockingCollection<object>();
             var client = new WebRtcClient(Settings(null, new WebRtcEndPoint("host")), new Func<IChannelHandler>[]
             {
-                () => new DataCallbackDelegateHandle<object>((c, d) => { received.Add(d); return Task.CompletedTask; })
+                () => new DataCallbackDelegateHandler<object>((c, d) => { received.Add(d); return Task.CompletedTask; })
             }, null);
             var channel = await client.StartAsync();
             Assert.Equal(IPAddress.Loopback, ((IPEndPoint)channel.RemoteAddress).Address);

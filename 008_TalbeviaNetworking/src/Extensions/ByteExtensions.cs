@@ -15,47 +15,44 @@ namespace Talbevia.Networking.Extensions
 			return bytes.ToStructure<T>(0);
 		}
 
-		public static byte[] ToByteArray<T>(this T str) where T : struct
+		public static byte[] ToByteArray<T>(this T value) where T : struct
 		{
 			var size = Marshal.SizeOf<T>();
 			// The boxed copy is pinned so its address stays fixed during the copy; it is always
 			// freed.
-			var ptr = GCHandle.Alloc(str, GCHandleType.Pinned);
+			var handle = GCHandle.Alloc(value, GCHandleType.Pinned);
 
 			try
 			{
 				var array = new byte[size];
-				Marshal.Copy(ptr.AddrOfPinnedObject(), array, 0, size);
+				Marshal.Copy(handle.AddrOfPinnedObject(), array, 0, size);
 				return array;
 			}
 			finally
 			{
-				ptr.Free();
+				handle.Free();
 			}
 		}
 
 		public static T ToStructure<T>(this byte[] array, int offset = 0) where T : struct
 		{
 			var size = Marshal.SizeOf<T>();
-			// Example: a 10-byte array, offset 4, and an 8-byte T leave 6 bytes, which is too few
-			// and throws.
+			// Fewer bytes after the offset than T needs throw.
 			if (array.Length - offset < size)
 			{
 				throw new ArgumentOutOfRangeException();
 			}
 
 			// Pinning keeps the GC from moving the array while PtrToStructure reads from it.
-			var ptr = GCHandle.Alloc(array, GCHandleType.Pinned);
+			var handle = GCHandle.Alloc(array, GCHandleType.Pinned);
 
 			try
 			{
-				var value = Marshal.PtrToStructure<T>(IntPtr.Add(ptr.AddrOfPinnedObject(), offset));
-
-				return value;
+				return Marshal.PtrToStructure<T>(IntPtr.Add(handle.AddrOfPinnedObject(), offset));
 			}
 			finally
 			{
-				ptr.Free();
+				handle.Free();
 			}
 		}
 	}

@@ -18,7 +18,7 @@ namespace Talbevia.Networking.Extensions
 				throw new ArgumentOutOfRangeException(nameof(i2));
 			}
 
-			// Equal indices are a no-op after validation, so an out-of-range equal pair still
+			// Equal indices are a no-op after validation, so an equal pair past the end still
 			// throws.
 			if (i1 == i2)
 			{

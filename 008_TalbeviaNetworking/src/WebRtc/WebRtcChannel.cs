@@ -335,7 +335,7 @@ namespace Talbevia.Networking.WebRtc
             // The endpoints are built from the peer's addresses with port 0 because the data
             // channel has no port.
             _localAddress = new IPEndPoint(_peer.LocalAddress, 0);
-            _remoteAddress = new IPEndPoint(_peer.RemoveAddress, 0);
+            _remoteAddress = new IPEndPoint(_peer.RemoteAddress, 0);
             _state = State.Connected;
 
             Pipeline.FireChannelActive();
@@ -361,7 +361,7 @@ namespace Talbevia.Networking.WebRtc
 
             _isRelayUsed = _peer.IsRelayUsed;
             _localAddress = new IPEndPoint(_peer.LocalAddress, 0);
-            _remoteAddress = new IPEndPoint(_peer.RemoveAddress, 0);
+            _remoteAddress = new IPEndPoint(_peer.RemoteAddress, 0);
             _state = State.Connected;
         }
 

@@ -22,7 +22,7 @@ namespace Talbevia.Networking.WebRtc
         public WebRtcClient(WebRtcSettings settings, IList<Func<IChannelHandler>> handlers, ILogger logger)
             : base(settings, handlers, logger)
         {
-            // Zero or a negative loop count is rejected here, before it is cast to int.
+            // A loop count of zero is rejected here, before it is cast to int.
             if (settings.ChildEventLoopCount <= 0) throw new ArgumentOutOfRangeException(nameof(settings.ChildEventLoopCount));
             _locker = new AsyncLock();
 

@@ -86,7 +86,7 @@ namespace Talbevia.Networking.WebRtc
 		{
 			// Placed first so server channel errors, including accepter failures, reach Failed
 			// before any other handler.
-			pipeline.AddFirst(new ErrorCallabackHandler(this));
+			pipeline.AddFirst(new ErrorCallbackHandler(this));
 		}
 
 		/// <inheritdoc />

@@ -72,7 +72,7 @@ namespace Talbevia.Networking.WebRtc
 
 		public IPAddress LocalAddress { get; private set; }
 
-		public IPAddress RemoveAddress { get; private set; }
+		public IPAddress RemoteAddress { get; private set; }
 
 		public bool IsRelayUsed { get; private set; }
 
@@ -267,7 +267,7 @@ namespace Talbevia.Networking.WebRtc
 			var remoteAddress = IsRelayUsed && string.IsNullOrEmpty(activePair.RemoteAddress) ? IPAddress.Any : IPAddress.Parse(activePair.RemoteAddress);
 			// Only a private local address is reported; a public one becomes IPAddress.Any.
 			LocalAddress = IPGlobal.IsAddressPrivate(localAddress) ? localAddress : IPAddress.Any;
-			RemoveAddress = remoteAddress;
+			RemoteAddress = remoteAddress;
 		}
 
 		async Task WaitConnectionAsync()

@@ -18,7 +18,7 @@ namespace Talbevia.Networking.WebRtc
 			}
 
 			// A deep copy, so changing a clone's signaling settings leaves the source unchanged; a
-			// null source value makes this throw.
+			// null source value gives a null copy.
 			SignalingSettings = settings.SignalingSettings.Clone<WebRtcSignalingSettings>();
         }
 

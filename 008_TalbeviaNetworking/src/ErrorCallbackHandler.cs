@@ -3,11 +3,11 @@ using DotNetty.Transport.Channels;
 
 namespace Talbevia.Networking
 {
-    public class ErrorCallabackHandler : ChannelHandlerAdapter
+    public class ErrorCallbackHandler : ChannelHandlerAdapter
     {
         private readonly IErrorCallback _callback;
 
-        public ErrorCallabackHandler(IErrorCallback callback)
+        public ErrorCallbackHandler(IErrorCallback callback)
         {
             if (callback == null) throw new ArgumentNullException(nameof(callback));
 

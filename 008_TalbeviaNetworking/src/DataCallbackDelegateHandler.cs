@@ -4,7 +4,7 @@ using DotNetty.Transport.Channels;
 
 namespace Talbevia.Networking
 {
-    public class DataCallbackDelegateHandle<T> : DataCallbackHandler<T> where T : class
+    public class DataCallbackDelegateHandler<T> : DataCallbackHandler<T> where T : class
     {
         private class DataCallback : IDataCallback<T>
         {
@@ -23,7 +23,7 @@ namespace Talbevia.Networking
             }
         }
 
-        public DataCallbackDelegateHandle(Func<IChannelHandlerContext, T, Task> func) : base(new DataCallback(func))
+        public DataCallbackDelegateHandler(Func<IChannelHandlerContext, T, Task> func) : base(new DataCallback(func))
         {
         }
     }
