@@ -132,7 +132,7 @@ namespace Talbevia.Communication
         }
 
         /// <summary>
-        /// Items are held until a channel exists; nothing is dropped while the helper is down.
+        /// Items are held until a channel exists and sent while the helper is up.
         /// </summary>
         public void EnqueueData(object data)
         {

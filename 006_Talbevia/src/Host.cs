@@ -190,7 +190,7 @@ namespace Talbevia
             }
         }
 
-        public async Task OnAuthorized(IChannelHandlerContext context)
+        public async Task OnAuthorizedAsync(IChannelHandlerContext context)
         {
             using (await _channelsLock.LockAsync())
             {

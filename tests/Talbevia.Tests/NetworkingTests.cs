@@ -243,7 +243,7 @@ namespace Talbevia.Tests
 
             public AuthorizationCallback(ConcurrentQueue<IChannel> authorized) => _authorized = authorized;
 
-            public Task OnAuthorized(IChannelHandlerContext context)
+            public Task OnAuthorizedAsync(IChannelHandlerContext context)
             {
                 _authorized.Enqueue(context.Channel);
                 return Task.CompletedTask;

@@ -67,7 +67,7 @@ namespace Talbevia.Communication.Handlers
 
                     await context.WriteAndFlushAsync(new AuthorizationResult());
 
-                    await _callback.OnAuthorized(context);
+                    await _callback.OnAuthorizedAsync(context);
                 }
 
                 // The authorization message itself is also forwarded to later handlers.

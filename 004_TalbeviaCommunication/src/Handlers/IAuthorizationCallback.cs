@@ -8,6 +8,6 @@ namespace Talbevia.Communication.Handlers
     /// </summary>
     public interface IAuthorizationCallback
     {
-        Task OnAuthorized(IChannelHandlerContext context);
+        Task OnAuthorizedAsync(IChannelHandlerContext context);
     }
 }

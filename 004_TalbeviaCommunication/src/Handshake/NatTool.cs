@@ -27,8 +27,8 @@ namespace Talbevia.Communication.Handshake
             var headerSize = Marshal.SizeOf<MessageHeader>();
             // The reply is one header followed by one encoded endpoint; the buffer is exactly that
             // size.
-            var requestTotalSize = headerSize + BinaryEncoding.GetSize(new IPEndPoint(IPAddress.Any, 0));
-            var buffer = new byte[requestTotalSize];
+            var replySize = headerSize + BinaryEncoding.GetSize(new IPEndPoint(IPAddress.Any, 0));
+            var buffer = new byte[replySize];
 
             // Three separate connections, each on a fresh local port, give three samples.
             for (var i = 0; i < 3; i++)
@@ -44,8 +44,6 @@ namespace Talbevia.Communication.Handshake
                     while (receivedSize != buffer.Length)
                     {
                         var segment = new ArraySegment<byte>(buffer, receivedSize, buffer.Length - receivedSize);
-                        var offset = receivedSize;
-
                         var size = await socket.ReceiveAsync(segment, SocketFlags.None);
 
                         if (size == 0)
@@ -54,7 +52,7 @@ namespace Talbevia.Communication.Handshake
                         }
 
                         // Receives until the buffer is full, since TCP may split the reply.
-                        receivedSize = offset + size;
+                        receivedSize += size;
                     }
 
                     var publicEndPoint = (IPEndPoint) BinaryEncoding.Decode(new ArraySegment<byte>(buffer, headerSize, buffer.Length - headerSize).ToArray());
