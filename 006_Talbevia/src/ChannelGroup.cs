@@ -112,7 +112,7 @@ namespace Talbevia
         public ChannelGroup Flush()
         {
             // Flushes only writes already queued by WriteAsync, which does not flush by itself.
-            foreach (var context in _collection.Values) context.Context.Flush();
+            foreach (var description in _collection.Values) description.Context.Flush();
             return this;
         }
 

@@ -35,10 +35,10 @@ namespace Talbevia
         {
             return new HostSettings
             {
-                GrabberSettings = ((ICloneable)GrabberSettings).Clone<GrabberSettings>(),
-                SecuritySettings = ((ICloneable)SecuritySettings).Clone<HostSecuritySettings>(),
-                WebRtcSignalingSettings = ((ICloneable)WebRtcSignalingSettings).Clone<WebRtcSignalingSettings>(),
-                WebRtcEndPoint = ((ICloneable)WebRtcEndPoint).Clone<WebRtcEndPoint>(),
+                GrabberSettings = GrabberSettings.Clone<GrabberSettings>(),
+                SecuritySettings = SecuritySettings.Clone<HostSecuritySettings>(),
+                WebRtcSignalingSettings = WebRtcSignalingSettings.Clone<WebRtcSignalingSettings>(),
+                WebRtcEndPoint = WebRtcEndPoint.Clone<WebRtcEndPoint>(),
                 TcpEndPoint = TcpEndPoint.Clone()
             };
         }

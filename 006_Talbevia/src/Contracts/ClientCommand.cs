@@ -14,16 +14,14 @@ namespace Talbevia.Contracts
             Remove
         }
 
-        public static ClientCommand Add(ClientDescriptor info)
+        public static ClientCommand Add(ClientDescriptor descriptor)
         {
-            var command = new ClientCommand(info, CommandType.Add);
-            return command;
+            return new ClientCommand(descriptor, CommandType.Add);
         }
 
-        public static ClientCommand Remove(ClientDescriptor info)
+        public static ClientCommand Remove(ClientDescriptor descriptor)
         {
-            var command = new ClientCommand(info, CommandType.Remove);
-            return command;
+            return new ClientCommand(descriptor, CommandType.Remove);
         }
 
         /// <summary>

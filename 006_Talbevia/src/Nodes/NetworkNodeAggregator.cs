@@ -65,7 +65,7 @@ namespace Talbevia.Nodes
         /// </summary>
         private class Channel : IChannel
         {
-            private const string NotSupportedError = "Operation it not supported by aggregated channel";
+            private const string NotSupportedError = "Operation is not supported by aggregated channel";
 
             public Channel(IEnumerable<IChannel> channels)
             {
