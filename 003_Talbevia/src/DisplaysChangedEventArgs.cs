@@ -6,15 +6,15 @@ namespace Talbevia
 {
     public class DisplaysChangedEventArgs : EventArgs
     {
-        public DisplaysChangedEventArgs(IEnumerable<Contracts.Display> displays)
+        public DisplaysChangedEventArgs(IEnumerable<Display> displays)
         {
             if (displays == null)
                 throw new ArgumentNullException(nameof(displays));
 
             // Copied, so the event keeps the displays as they were when it was raised.
-            Displays = new List<Contracts.Display>(displays);
+            Displays = new List<Display>(displays);
         }
 
-        public IReadOnlyCollection<Contracts.Display> Displays { get; }
+        public IReadOnlyCollection<Display> Displays { get; }
     }
 }
