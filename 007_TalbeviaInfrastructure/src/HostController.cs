@@ -450,9 +450,7 @@ namespace Talbevia.Infrastructure
                         // each pass waits AwaitTimeout and handles no commands, which stay queued.
                         if (mutex == null)
                         {
-                            // The Global\ prefix names the mutex in the machine-wide namespace, so
-                            // it is shared across sessions.
-                            mutex = new MutexWrapper("Global\\81cc840d08574f2793033b8f947260c6");
+                            mutex = new MutexWrapper(MutexId.Host);
                         }
 
                         if (!mutex.Acquired)
@@ -644,16 +642,16 @@ namespace Talbevia.Infrastructure
             {
                 var addresses = await container.Host.ExecuteAsync(h => h.GetActiveConnectionsAsync());
 
-                clients.Set(addresses.Select(connection => new HostClient(connection)));
+                clients.Set(addresses.Select(address => new HostClient(address)));
             }
 
             if (clients.Any())
             {
-                var foreign = await container.Notifier.ExecuteAsync(n => n.Clients);
+                var notifierClients = await container.Notifier.ExecuteAsync(n => n.Clients);
 
                 // The notifier already shows these clients, so DNS lookups and the update are
                 // skipped.
-                if (clients.ItemsEqual(foreign))
+                if (clients.ItemsEqual(notifierClients))
                 {
                     return;
                 }

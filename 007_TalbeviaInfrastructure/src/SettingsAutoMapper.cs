@@ -18,15 +18,15 @@ namespace Talbevia.Infrastructure
 
                 // One ICE server entry carries one URL.
                 configuration.CreateMap<GeneralSettings.IceServer, WebRtcSignalingSettings.IceServerSettings>()
-                    .ForMember(s => s.Urls, o => o.MapFrom(s => new List<string> { s.Url }));
+                    .ForMember(d => d.Urls, o => o.MapFrom(s => new List<string> { s.Url }));
 
                 configuration.CreateMap<GeneralSettings, WebRtcSignalingSettings.SignalingServerSettings>()
-                    .ForMember(s => s.Url, o => o.MapFrom(s => s.SignalingServerUrl))
-                    .ForMember(s => s.Username, o => o.MapFrom(s => s.SignalingServerUsername))
-                    .ForMember(s => s.Password, o => o.MapFrom(s => (string)s.SignalingServerPassword));
+                    .ForMember(d => d.Url, o => o.MapFrom(s => s.SignalingServerUrl))
+                    .ForMember(d => d.Username, o => o.MapFrom(s => s.SignalingServerUsername))
+                    .ForMember(d => d.Password, o => o.MapFrom(s => (string)s.SignalingServerPassword));
 
                 configuration.CreateMap<GeneralSettings, WebRtcSignalingSettings>()
-                    .ForMember(s => s.SignalingServer, o => o.MapFrom(s => s));
+                    .ForMember(d => d.SignalingServer, o => o.MapFrom(s => s));
             });
         }
     }

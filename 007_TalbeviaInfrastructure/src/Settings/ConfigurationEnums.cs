@@ -9,12 +9,12 @@ namespace Talbevia.Infrastructure.Settings
 		UDP
 	}
 
+	/// <summary>
+	/// Display names are the labels shown for each choice; the member names are what code and
+	/// stored values refer to.
+	/// </summary>
 	public enum ScreencastFrameRate
 	{
-		/// <summary>
-		/// Display names are the labels shown for each choice; the member names are what code and
-		/// stored values refer to.
-		/// </summary>
 		[Display(Name = "Original")]
 		Original,
 		[Display(Name = "30p")]

@@ -139,7 +139,7 @@ namespace Talbevia.Infrastructure.Settings
 
         public class WebRtcEncodingSettings : EncodingSettings
         {
-            private static readonly List<VideoEncoderType> WebRTCEncoders = new List<VideoEncoderType>() { VideoEncoderType.WebRTCVP8, VideoEncoderType.WebRTCH264, VideoEncoderType.WebRTCVP9, VideoEncoderType.CUDAH264, VideoEncoderType.CUDAH265 };
+            private static readonly List<VideoEncoderType> WebRtcEncoders = new List<VideoEncoderType>() { VideoEncoderType.WebRTCVP8, VideoEncoderType.WebRTCH264, VideoEncoderType.WebRTCVP9, VideoEncoderType.CUDAH264, VideoEncoderType.CUDAH265 };
 
             public static readonly IProperty AutoBitRateProperty = Property.Register<bool>(
                 new Property<bool>() { Name = nameof(AutoBitRate), OwnerType = typeof(WebRtcEncodingSettings), DefaultValueAction = () => true });
@@ -190,7 +190,7 @@ namespace Talbevia.Infrastructure.Settings
                     }
                 });
 
-            public WebRtcEncodingSettings() : base(WebRTCEncoders)
+            public WebRtcEncodingSettings() : base(WebRtcEncoders)
             {
                 // Replaces the base default of X264, which is not among the WebRTC encoder types.
                 EncoderType = VideoEncoderType.CUDAH264;

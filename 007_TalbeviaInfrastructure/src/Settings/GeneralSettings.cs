@@ -104,15 +104,13 @@ namespace Talbevia.Infrastructure.Settings
                 OwnerType = typeof(GeneralSettings),
                 DefaultValueAction = () =>
                 {
-                    var servers =
-                        new ManagedList<IceServer>
+                    return new ManagedList<IceServer>
                         {
                             new IceServer("stun:stun.l.google.com:19302"),
                             new IceServer("stun:stun1.l.google.com:19302"),
                             new IceServer("stun:stun2.l.google.com:19302"),
                             new IceServer("stun:stun3.l.google.com:19302"),
                         };
-                    return servers;
                 },
                 CoerceValueAction = args => args.Value = args.Value ?? new ManagedList<IceServer>()
             });
