@@ -24,8 +24,6 @@ namespace Talbevia.Service.Providers
         /// </summary>
         public LoggerProvider()
         {
-            CompositionApplication.IsDebugMode(System.Environment.GetCommandLineArgs());
-
             NLog.LogLevel loggerLevel = NLog.LogLevel.Trace;
 
 

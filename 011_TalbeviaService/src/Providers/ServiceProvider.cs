@@ -226,7 +226,7 @@ namespace Talbevia.Service.Providers
             return false;
         }
 
-        private void OnHostProviderError(object sender, HostErrorEventArgs args)
+        private void OnHostError(object sender, HostErrorEventArgs args)
         {
             var exception = args.Error;
 
@@ -270,8 +270,8 @@ namespace Talbevia.Service.Providers
             {
                 // Each start adds the handlers again, so two starts with no stop between them
                 // leave the handler attached twice.
-                HostController.HostFailed += OnHostProviderError;
-                HostController.HostBroken += OnHostProviderError;
+                HostController.HostFailed += OnHostError;
+                HostController.HostBroken += OnHostError;
 
                 HostController.StartHost();
             }
@@ -285,8 +285,8 @@ namespace Talbevia.Service.Providers
         {
             lock (_hostLocker)
             {
-                HostController.HostFailed -= OnHostProviderError;
-                HostController.HostBroken -= OnHostProviderError;
+                HostController.HostFailed -= OnHostError;
+                HostController.HostBroken -= OnHostError;
 
                 HostController.StopHost();
             }

@@ -4,13 +4,14 @@ namespace Talbevia.Service
 
     using Talbevia.Common;
     using Talbevia.Common.Extensions;
+    using Talbevia.Infrastructure;
     using Talbevia.Service.Common;
     using Talbevia.Service.Providers;
     using Calnolin;
     using Calnolin.Common;
     using Calnolin.Extensions;
 
-    using Composition = Calnolin.Composition.CompositionApplication;
+    using CompositionApplication = Calnolin.Composition.CompositionApplication;
 
     internal class Program
     {
@@ -22,7 +23,7 @@ namespace Talbevia.Service
         /// </summary>
         private static IDisposable GetServiceMutex()
         {
-            var mutex = Product.AcquireGlobalLock("Global\\408ecb356edd4d2b90889254c3f15fdd", TimeSpan.Zero);
+            var mutex = Product.AcquireGlobalLock(MutexId.Service, TimeSpan.Zero);
             if (mutex != null)
             {
                 return mutex;
@@ -35,7 +36,7 @@ namespace Talbevia.Service
         {
             DebugHelper.EnableCrashDump(typeof(Program).GetAssemblyName());
 
-            var isDebugMode = Composition.IsDebugMode(args);
+            var isDebugMode = CompositionApplication.IsDebugMode(args);
             var logger = Common.Composition.Container.GetExportedValue<LoggerProvider>().Logger;
 
             // Logs crashes from any thread that no catch block handled.
