@@ -26,7 +26,7 @@ namespace Talbevia.Notifier
         {
             yield return () => new DataCallbackDelegateHandler<HostClientCollection>((context, clients) =>
             {
-                _window.BeginInvoke(new Action(() => _window.Show(clients)));
+                _window.BeginInvoke(new Action(() => _window.ShowClients(clients)));
                 return Task.CompletedTask;
             });
         }

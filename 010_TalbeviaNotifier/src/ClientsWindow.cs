@@ -25,7 +25,7 @@ namespace Talbevia.Notifier
             Controls.Add(new ListBox { Dock = DockStyle.Fill, DataSource = _clients });
         }
 
-        public void Show(HostClientCollection clients)
+        public void ShowClients(HostClientCollection clients)
         {
             _clients.Clear();
             foreach (var client in clients)
