@@ -39,7 +39,7 @@ namespace Talbevia
 
         public ClientSideSettings ClientSideSettings { get { return (ClientSideSettings)GetValue(ClientSideSettingsProperty); } set { SetValue(ClientSideSettingsProperty, value); } }
 
-        #region Overrides of ViewModelBase
+        #region Overrides of SettingsObserverViewModel
 
         /// <summary>
         /// Invoked when settings have been modified.

@@ -154,9 +154,9 @@ namespace Talbevia
 			shellWindow.Show();
 
             var iconUri = new Uri("pack://application:,,,/Resources/talbevia_transparent.ico", UriKind.RelativeOrAbsolute);
-		    var icoFrame = new IconBitmapDecoder(iconUri, BitmapCreateOptions.None, BitmapCacheOption.Default);
+		    var iconDecoder = new IconBitmapDecoder(iconUri, BitmapCreateOptions.None, BitmapCacheOption.Default);
 
-            shellWindow.Icon = icoFrame.Frames[0];
+            shellWindow.Icon = iconDecoder.Frames[0];
 
             shellWindow.Title = ShellView.WindowHeader;
 		}

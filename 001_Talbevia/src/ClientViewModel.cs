@@ -293,14 +293,14 @@ namespace Talbevia
         {
             var clone = connection.Clone<Connection>();
 
-            var existingConfirmation = new Confirmation
+            var editConfirmation = new Confirmation
             {
                 Title = "Edit",
                 Content = clone
             };
-            EditConnectionRequest.Raise(existingConfirmation);
+            EditConnectionRequest.Raise(editConfirmation);
 
-            if (!existingConfirmation.Confirmed)
+            if (!editConfirmation.Confirmed)
             {
                 return;
             }

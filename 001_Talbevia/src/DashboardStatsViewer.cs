@@ -113,10 +113,9 @@ namespace Talbevia
                         Convert = (value, type, culture) =>
                         {
                             var name = value as string;
-                            var visibility = name != null && name.StartsWith("!") && !IsDebug
+                            return name != null && name.StartsWith("!") && !IsDebug
                                 ? Visibility.Collapsed
                                 : Visibility.Visible;
-                            return visibility;
                         }
                     });
 

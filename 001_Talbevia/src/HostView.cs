@@ -53,14 +53,14 @@ namespace Talbevia
                     // a single instance of the converter.
                     return FromCache(() => new AtomConverterBuilder
                     {
-                        Description = "Reverts boolean value",
+                        Description = "True unless the host state is Failed",
                         Convert = (value, type, culture) => (HostState)value != HostState.Failed
                     }, "HostNotFailed");
                 }
             }
         }
 
-        #region Publc methods
+        #region Public methods
         public static readonly Calnolin.IProperty CopyToClipboardCommandProperty = Calnolin.Property.Register<DelegateUICommand<string>>(new Calnolin.Property<DelegateUICommand<string>>
         {
             Name = "CopyToClipboardCommand",
@@ -205,7 +205,7 @@ namespace Talbevia
             Dispatcher.InvokeAsync(() =>
             {
                 HostEnabled = false;
-                RiseNotification("Host error", message.ToString());
+                RaiseNotification("Host error", message.ToString());
             });
         }
 
@@ -256,7 +256,7 @@ namespace Talbevia
                     }
                     catch (Exception exception)
                     {
-                        RiseNotification("Signaling error", $"Unable to update public alias:\n {exception.ExtractExceptionMessages()}");
+                        RaiseNotification("Signaling error", $"Unable to update public alias:\n {exception.ExtractExceptionMessages()}");
                     }
                 }
 
@@ -268,20 +268,20 @@ namespace Talbevia
                     return;
                 }
 
-                var reallyToRestart = false;
+                var restartConfirmed = false;
 
                 // While the service owns the host, nothing is restarted from here. The restart is
                 // offered only when the host is started, and a host in any other state is left alone.
                 if (HostingProvider.IsServiceRunning)
                 {
-                    RiseNotification("Host", "Service is running. The new settings will be applied after service restart");
+                    RaiseNotification("Host", "Service is running. The new settings will be applied after service restart");
                 }
                 else if (HostingProvider.HostState == HostState.Started)
                 {
-                    reallyToRestart = RiseStopConfirmation("Restart host to apply new settings?");
+                    restartConfirmed = RaiseStopConfirmation("Restart host to apply new settings?");
                 }
 
-                if (reallyToRestart)
+                if (restartConfirmed)
                 {
                     // Restart failures are swallowed here. BusyState is cleared in every case so
                     // the busy indicator never stays up.
@@ -321,7 +321,7 @@ namespace Talbevia
             HostEnabled = LocalSettingsProvider.Settings.Section<SessionSettings>().HostEnabled;
         }
 
-        private void RiseNotification(string title, object content)
+        private void RaiseNotification(string title, object content)
         {
             NotificationRequest.Raise(new Microsoft.Practices.Prism.Interactivity.InteractionRequest.Notification
             {
@@ -330,7 +330,7 @@ namespace Talbevia
             });
         }
 
-        private bool RiseStopConfirmation(string message)
+        private bool RaiseStopConfirmation(string message)
         {
             var confirmation = new Confirmation
             {
@@ -459,7 +459,7 @@ namespace Talbevia
             // because this will stop all session if any is going.
             if (!value && !hostProvider.IsServiceRunning && hostProvider.HostState == HostState.Started)
             {
-                return !owner.RiseStopConfirmation("Do you really want to stop host?");
+                return !owner.RaiseStopConfirmation("Do you really want to stop host?");
             }
 
             return value;

@@ -244,8 +244,7 @@ namespace Talbevia
 
             // A fresh check always starts from the default for double rather than restoring any
             // earlier number.
-            var type = typeof (double);
-            return type.GetSystemDefaultValue();
+            return typeof (double).GetSystemDefaultValue();
         }
 
 

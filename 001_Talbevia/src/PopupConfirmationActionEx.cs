@@ -14,7 +14,7 @@ namespace Talbevia
         {
             var args = parameter as InteractionRequestedEventArgs;
 
-            if (!(args?.Context as IConfirmation is IConfirmation context))
+            if (!(args?.Context is IConfirmation context))
             {
                 return;
             }

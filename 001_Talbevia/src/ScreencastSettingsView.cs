@@ -106,13 +106,13 @@ namespace Talbevia
             // Both lists are filled once at construction. Interfaces or displays added later do
             // not appear until a new view model is created, since the view is NonShared.
             MulticastAddresses = new ManagedList<string>();
-            MulticastAddresses.Set(GetNetworkInterfaces().Select(a => a.ToString()));
+            MulticastAddresses.Set(GetInterfaceAddresses().Select(a => a.ToString()));
             DisplayDevices = new ManagedList<Device>();
             DisplayDevices.Set(GetDisplayDevices());
         }
         #endregion
 
-        #region Overrides of ViewModelBase
+        #region Overrides of SettingsObserverViewModel
 
         /// <summary>
         /// Invoked when settings have been modified.
@@ -133,7 +133,7 @@ namespace Talbevia
         #endregion
 
         #region Private methods
-        private static IEnumerable<IPAddress> GetNetworkInterfaces()
+        private static IEnumerable<IPAddress> GetInterfaceAddresses()
         {
             foreach (var networkInterface in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces())
             {

@@ -90,7 +90,7 @@ namespace Talbevia
         /// A connection to this host that is to restart the session; one that carries no password
         /// (not saved in the history) keeps the session's.
         /// </summary>
-        private async void OnConnectionPropagated(object sender, ConnectionPropagatedEventsArgs args)
+        private async void OnConnectionPropagated(object sender, ConnectionPropagatedEventArgs args)
         {
             if (args.Handled || !string.Equals(args.Connection.HostName, _hostName, StringComparison.OrdinalIgnoreCase))
             {

@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Input;
-using Talbevia;
 using Calnolin.Extensions;
 using Calnolin.Presentation;
 using Calnolin.Presentation.Controls;

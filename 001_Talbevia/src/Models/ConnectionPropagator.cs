@@ -35,7 +35,7 @@ namespace Talbevia.Models
         /// Raised with a connection that is to restart the session of its host; that session
         /// handles it.
         /// </summary>
-        public event EventHandler<ConnectionPropagatedEventsArgs> ConnectionPropagated;
+        public event EventHandler<ConnectionPropagatedEventArgs> ConnectionPropagated;
 
         public bool IsPropagated(Connection connection)
         {
@@ -49,7 +49,7 @@ namespace Talbevia.Models
         {
             HistoryProvider.AddOrUpdate(connection, true);
 
-            var args = new ConnectionPropagatedEventsArgs(connection) { Handled = !restart && IsPropagated(connection) };
+            var args = new ConnectionPropagatedEventArgs(connection) { Handled = !restart && IsPropagated(connection) };
             if (!args.Handled)
             {
                 ConnectionPropagated?.Invoke(this, args);

@@ -51,9 +51,9 @@ namespace Talbevia.Models
         /// </summary>
         public HostState HostState => _serviceState?.HostState ?? (_controller.IsInitialized ? _controller.HostState : HostState.Stopped);
 
-        public IReadOnlyCollection<EndPoint> HostEndPoints => (IReadOnlyCollection<EndPoint>)_serviceState?.HostEndPoints ?? _controller.HostEndPoints;
+        public IReadOnlyCollection<EndPoint> HostEndPoints => _serviceState?.HostEndPoints ?? _controller.HostEndPoints;
 
-        public IReadOnlyCollection<HostClient> HostClients => (IReadOnlyCollection<HostClient>)_serviceState?.HostClients ?? _controller.HostClients;
+        public IReadOnlyCollection<HostClient> HostClients => _serviceState?.HostClients ?? _controller.HostClients;
 
         public void Dispose()
         {

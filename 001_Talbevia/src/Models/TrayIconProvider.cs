@@ -47,7 +47,7 @@ namespace Talbevia.Models
 
             // Blocks until no other tray instance holds the global lock, so only one process shows
             // a tray icon; the lock is freed on application exit.
-            var trayMutex = Product.AcquireGlobalLock(@"Global\fdd742c3be5340b9a72b9ae22d7fdc82", Timeout.InfiniteTimeSpan);
+            var trayMutex = Product.AcquireGlobalLock(MutexId.SystemTray, Timeout.InfiniteTimeSpan);
             Application.Current.Exit += (sender, args) => trayMutex.Free();
 
             Commands = new List<IUICommand>();
@@ -149,7 +149,7 @@ namespace Talbevia.Models
         {
             var token = _trayIconTokenSource.Token;
             var attempt = 0;
-            // Tries up to seven times, 200 ms apart: the first attempt plus six retries before
+            // Tries up to six times, 200 ms apart: the first attempt plus five retries before
             // attempt reaches past 5.
             while (!token.IsCancellationRequested)
             {
@@ -174,7 +174,7 @@ namespace Talbevia.Models
                 }
                 catch (Exception)
                 {
-                    // Post-increment: the check sees 0 through 5 before giving up on the seventh
+                    // Post-increment: the check sees 0 through 5 before giving up on the sixth
                     // failure.
                     if (attempt++ >= 5)
                         break;

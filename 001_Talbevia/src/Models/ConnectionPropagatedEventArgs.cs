@@ -6,9 +6,9 @@ namespace Talbevia.Models
     /// <summary>
     /// Handled lets a subscriber mark the connection as dealt with so later handlers can skip it.
     /// </summary>
-    public class ConnectionPropagatedEventsArgs : EventArgs
+    public class ConnectionPropagatedEventArgs : EventArgs
     {
-        public ConnectionPropagatedEventsArgs(Connection connection)
+        public ConnectionPropagatedEventArgs(Connection connection)
         {
             Connection = connection;
         }
