@@ -16,7 +16,7 @@ namespace Talbevia.Bootstrapper.UI.CustomPages
             InitializeComponent();
         }
 
-        #region IBootstrapperpage
+        #region IBootstrapperPage
 
         public System.Windows.FrameworkElement Page { get { return this; } }
 

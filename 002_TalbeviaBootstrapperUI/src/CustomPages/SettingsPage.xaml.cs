@@ -1,5 +1,4 @@
 using System.ComponentModel.Composition;
-using cd = System.ComponentModel.DataAnnotations;
 using Xeam.VisualInstaller;
 using Xeam.UI.Extension.Controls.InstallActionsSelector.Components;
 
@@ -21,7 +20,7 @@ namespace Talbevia.Bootstrapper.UI.CustomPages
             this.AddHandler(Xeam.UI.Extension.Controls.InstallActionsSelector.InstallActionsSelector.SelectedActionChangedEvent, new EnginePackageEventHandler(OnPackageSelectedActionChanged));
         }
 
-        #region IBootstrapperpage
+        #region IBootstrapperPage
 
         public System.Windows.FrameworkElement Page { get { return this; } }
 

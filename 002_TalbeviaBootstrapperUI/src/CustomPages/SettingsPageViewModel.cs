@@ -88,10 +88,10 @@ namespace Talbevia.Bootstrapper.UI.CustomPages
             this.Packages = new ObservableCollection<EnginePackage>();
 
             // The bundle mode chosen on the mode selection page.
-            var view = BundleVariables.BundleMode.GetValue<InstallationBundleMode>(this.Model, InstallationBundleMode.Custom);
+            var bundleMode = BundleVariables.BundleMode.GetValue<InstallationBundleMode>(this.Model, InstallationBundleMode.Custom);
 
             // Populate the packages
-            if (view == InstallationBundleMode.Custom || view == InstallationBundleMode.Tupical)
+            if (bundleMode == InstallationBundleMode.Custom || bundleMode == InstallationBundleMode.Tupical)
             {
                 // "Custom"/"All-in-one" mode.
                 this.Packages = PackageManager.Current.Packages;
@@ -103,7 +103,7 @@ namespace Talbevia.Bootstrapper.UI.CustomPages
                 {
                     // A package is listed only if one of its bundle tags translates to the chosen
                     // mode; for Default, a package tagged only for All-in-one is left out.
-                    if (BundleVariables.Bundles.Translate<InstallationBundleMode>(package.Bundles).Contains(view))
+                    if (BundleVariables.Bundles.Translate<InstallationBundleMode>(package.Bundles).Contains(bundleMode))
                     {
                         this.Packages.Add(package);
                     }
