@@ -1,4 +1,4 @@
-// Stand-in for the NAT reflector server that 004 NatTool asks how it sees the caller: it answers
+// Stand-in for the NAT reflector server that Talbevia.Communication's NatTool asks how it sees the caller: it answers
 // every connection with the caller's address as it sees it, framed as NatTool reads it (a
 // MessageHeader and the BinaryEncoding of an IPEndPoint), then closes the connection.
 using System;
