@@ -105,12 +105,12 @@ namespace Talbevia.Infrastructure.Settings
                 DefaultValueAction = () =>
                 {
                     return new ManagedList<IceServer>
-                        {
-                            new IceServer("stun:stun.l.google.com:19302"),
-                            new IceServer("stun:stun1.l.google.com:19302"),
-                            new IceServer("stun:stun2.l.google.com:19302"),
-                            new IceServer("stun:stun3.l.google.com:19302"),
-                        };
+                    {
+                        new IceServer("stun:stun.l.google.com:19302"),
+                        new IceServer("stun:stun1.l.google.com:19302"),
+                        new IceServer("stun:stun2.l.google.com:19302"),
+                        new IceServer("stun:stun3.l.google.com:19302"),
+                    };
                 },
                 CoerceValueAction = args => args.Value = args.Value ?? new ManagedList<IceServer>()
             });
